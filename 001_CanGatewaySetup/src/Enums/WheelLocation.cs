@@ -1,0 +1,11 @@
+namespace CanGatewaySetup.Enums
+{
+    public enum WheelLocation
+    {
+        Unknown,
+        FrontLeft,
+        FrontRight,
+        RearLeft,
+        RearRight
+    }
+}
