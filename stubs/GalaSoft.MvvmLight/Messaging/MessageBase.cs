@@ -1,0 +1,24 @@
+// Stand-in for MVVM Light's MessageBase (GalaSoft.MvvmLight.Messaging): a plain working replacement.
+namespace GalaSoft.MvvmLight.Messaging
+{
+    public class MessageBase
+    {
+        public MessageBase()
+        {
+        }
+
+        public MessageBase(object sender)
+        {
+            Sender = sender;
+        }
+
+        public MessageBase(object sender, object target) : this(sender)
+        {
+            Target = target;
+        }
+
+        public object Sender { get; protected set; }
+
+        public object Target { get; protected set; }
+    }
+}
