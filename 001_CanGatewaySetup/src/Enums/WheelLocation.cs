@@ -3,6 +3,7 @@ namespace CanGatewaySetup.Enums
     public enum WheelLocation
     {
         Unknown,
+        NonWheel = Unknown,
         FrontLeft,
         FrontRight,
         RearLeft,

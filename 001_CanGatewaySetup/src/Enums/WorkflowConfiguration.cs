@@ -7,6 +7,10 @@ namespace CanGatewaySetup.Enums
     [Melmevo.Core.LocalizableDescription("EnumHeader_WorkflowConfiguration", typeof(Properties.Resources))]
     public enum WorkflowConfiguration
     {
+        Unset,
+        Conversion,
+        Passthrough,
+        WheelSpeeds,
         [Melmevo.Core.LocalizableDescription("Workflow_CanToCanFd", typeof(Properties.Resources))]
         CanToCanFd,
         [Melmevo.Core.LocalizableDescription("Workflow_CanFdToCan", typeof(Properties.Resources))]

@@ -17,5 +17,10 @@ namespace CanGatewaySetup.Messages
         {
             return new HideSignalEditorMessage(sender, signal, original);
         }
+
+        public static HideSignalEditorMessage Create(object sender)
+        {
+            return Create(sender, null, null);
+        }
     }
 }

@@ -72,4 +72,12 @@ namespace CanGatewaySetup.Annotations
         /// <summary> Entity marked with attribute and all its members considered used </summary>
         WithMembers = Itself | Members
     }
+
+    /// <summary>
+    /// Indicates that the method is used to notify that some property value changed.
+    /// </summary>
+    [AttributeUsage(AttributeTargets.Method)]
+    public sealed class NotifyPropertyChangedInvocatorAttribute : Attribute
+    {
+    }
 }

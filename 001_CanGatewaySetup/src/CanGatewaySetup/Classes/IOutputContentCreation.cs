@@ -16,6 +16,6 @@ namespace CanGatewaySetup.Classes
         /// <param name="enablePassthrough"></param>
         /// <param name="workflow"></param>
         /// <returns>A collection of output signals and formatted INI string.</returns>
-        (Collection<CanFdFullSignal>, string) CreateIniContent(List<OutputMessageViewModel> messages, bool enablePassthrough, Enums.WorkflowConfiguration workflow);
+        (Collection<CanFdFullSignal> canFdSignals, string outputText) CreateIniContent(List<OutputMessageViewModel> messages, bool enablePassthrough, Enums.WorkflowConfiguration workflow);
     }
 }

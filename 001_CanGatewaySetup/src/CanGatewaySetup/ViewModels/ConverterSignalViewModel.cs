@@ -322,13 +322,13 @@ namespace CanGatewaySetup.ViewModels
 
             if (output)
             {
-                Factor = originalFactor * (unitConversion.IsValid ? unitConversion.OutputFactor : 1);
-                Offset = originalOffset + (unitConversion.IsValid ? unitConversion.OutputOffset : 0);
+                Factor = originalFactor * (double)(unitConversion.IsValid ? unitConversion.OutputFactor : 1);
+                Offset = originalOffset + (double)(unitConversion.IsValid ? unitConversion.OutputOffset : 0);
             }
             else
             {
-                Factor = originalFactor * (unitConversion.IsValid ? unitConversion.InputFactor : 1);
-                Offset = originalOffset + (unitConversion.IsValid ? unitConversion.InputOffset : 0);
+                Factor = originalFactor * (double)(unitConversion.IsValid ? unitConversion.InputFactor : 1);
+                Offset = originalOffset + (double)(unitConversion.IsValid ? unitConversion.InputOffset : 0);
             }
         }
 

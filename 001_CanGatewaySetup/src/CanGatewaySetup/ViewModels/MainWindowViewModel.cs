@@ -1228,7 +1228,7 @@ namespace CanGatewaySetup.ViewModels
 
             AllocateSignalsToMessages();
 
-            Handle(SignalChangedInConverterMessage.Create());
+            Handle(SignalChangedInConverterMessage.Create(this));
         }
 
         private void Handle(CanSignalUnselectedMessage message)
@@ -1276,7 +1276,7 @@ namespace CanGatewaySetup.ViewModels
 
             AllocateSignalsToMessages();
 
-            Handle(SignalChangedInConverterMessage.Create());
+            Handle(SignalChangedInConverterMessage.Create(this));
 
             Messenger.Default.Send(SetScrollViewerPositionMessage.Create());
         }

@@ -16,6 +16,7 @@ using System.Collections.ObjectModel;
 using System.Reflection;
 using CanGatewaySetup.Enums;
 using System.Text;
+using DataFormat = Melmevo.DataSource.DataFormat;
 
 namespace CanGatewaySetup.ViewModels
 {

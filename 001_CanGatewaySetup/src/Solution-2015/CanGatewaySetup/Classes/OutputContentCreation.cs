@@ -98,8 +98,8 @@ namespace CanGatewaySetup.Classes
                 uint messageDlc = CalculateMessageDlc(message);
 
                 SignalArranger signalArranger = new SignalArranger(IocProvider.Instance.OutboundBusViewModel.CanFdMode == true ?
-                                                                    MessageSize.Fd512 :
-                                                                    MessageSize.Standard64);
+                                                                    MessageSize.CanFd :
+                                                                    MessageSize.Can);
 
                 foreach (var signal in message.Signals)
                 {

@@ -1,0 +1,12 @@
+namespace CanGatewaySetup.Controls
+{
+    using System.Windows.Controls;
+
+    public partial class VehicleCanSelectionControl : UserControl
+    {
+        public VehicleCanSelectionControl()
+        {
+            this.InitializeComponent();
+        }
+    }
+}
