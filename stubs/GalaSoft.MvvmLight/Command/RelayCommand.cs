@@ -69,9 +69,14 @@ namespace GalaSoft.MvvmLight.Command
 
         private static T Convert(object parameter)
         {
-            if (parameter == null || parameter is T)
+            if (parameter == null)
             {
-                return (T)parameter;
+                return default;
+            }
+
+            if (parameter is T value)
+            {
+                return value;
             }
 
             var type = Nullable.GetUnderlyingType(typeof(T)) ?? typeof(T);
