@@ -48,6 +48,7 @@ namespace CanGatewaySetup
         public static readonly RoutedCommand RemoveSignalCommand = new RoutedCommand();
         public static readonly RoutedCommand VehicleCanCommand = new RoutedCommand();
         public static readonly RoutedCommand LoadConfigurationCommand = new RoutedCommand();
+        public static readonly RoutedCommand SaveConfigurationCommand = new RoutedCommand();
 
         private CanFdFullSignal customSignal;
         private double HorizontalScrollPosition { get; set; } = Double.NaN;
@@ -63,6 +64,22 @@ namespace CanGatewaySetup
             Messenger.Default.Register<ConvertSignalMessage>(this, Handle);
             Messenger.Default.Register<GetScrollViewerPositionMessage>(this, Handle);
             Messenger.Default.Register<SetScrollViewerPositionMessage>(this, Handle);
+        }
+
+        private void OnWindowLoaded(object sender, RoutedEventArgs e)
+        {
+            CheckForUpdatesAutomaticallyCheckBox.IsChecked = Settings.Default.CheckForUpdatesAutomatically;
+            IocProvider.Instance.MainViewModel.CheckForUpdatesCommand.Execute(null);
+        }
+
+        private void OnMessageNameChanged(object sender, TextChangedEventArgs e)
+        {
+            ((sender as FrameworkElement)?.DataContext as OutputMessageViewModel)?.ValidateMessageNameCommand.Execute(e);
+        }
+
+        private void OnMessageIdentifierChanged(object sender, TextChangedEventArgs e)
+        {
+            ((sender as FrameworkElement)?.DataContext as OutputMessageViewModel)?.ValidateIdentifierCommand.Execute(null);
         }
 
         private void ExecutedLoadConfigurationCommand(object sender, ExecutedRoutedEventArgs e)
