@@ -95,7 +95,7 @@ namespace Melmevo.FileRoutines.Can_Fd_Files
                     }
                     else if (name == "VFrameFormat" && kind == "DEF_")
                     {
-                        frameFormats = Regex.Matches(value, @"""([^""]*)""").Select(m => m.Groups[1].Value).ToList();
+                        frameFormats = Regex.Matches(match.Groups[5].Value, @"""([^""]*)""").Select(m => m.Groups[1].Value).ToList();
                     }
                     else if (name == "VFrameFormat")
                     {

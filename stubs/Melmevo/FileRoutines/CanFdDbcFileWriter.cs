@@ -48,7 +48,9 @@ namespace Melmevo.FileRoutines.Can_Fd_Files
         private string CreateText()
         {
             var text = new StringBuilder();
-            text.Append("VERSION \"\"\r\n\r\nNS_ :\r\n\tBA_DEF_\r\n\tBA_DEF_DEF_\r\n\tBA_\r\n\tSIG_VALTYPE_\r\n\r\nBS_:\r\n\r\nBU_:\r\n\r\n");
+            var nodes = canFdFile.Messages.SelectMany(m => m.Signals).SelectMany(s => s.Receivers ?? new string[0]).Distinct();
+            text.Append("VERSION \"\"\r\n\r\nNS_ :\r\n\tBA_DEF_\r\n\tBA_DEF_DEF_\r\n\tBA_\r\n\tSIG_VALTYPE_\r\n\r\nBS_:\r\n\r\n");
+            text.Append($"BU_: {string.Join(" ", nodes)}\r\n\r\n");
             foreach (var message in canFdFile.Messages)
             {
                 text.Append($"BO_ {FileId(message)} {Identifier(message.MessageName)}: {message.MessageSize} {NoNode}\r\n");
