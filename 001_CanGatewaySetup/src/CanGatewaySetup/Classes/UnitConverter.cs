@@ -25,7 +25,7 @@ namespace CanGatewaySetup.Classes
             lookup.Add((Units.FeetPerSecondSquared, Units.MetresPerSecondSquared), 
                 UnitConversion.Create(0.3048M, 0, 1, 0));
             lookup.Add((Units.GUnits, Units.FeetPerSecondSquared), 
-                UnitConversion.Create(32.15434084M, 0, 1, 1));
+                UnitConversion.Create(32.15434084M, 0, 1, 0));
             lookup.Add((Units.GUnits, Units.MetresPerSecondSquared), 
                 UnitConversion.Create(9.80665M, 0, 1, 0));
             lookup.Add((Units.MetresPerSecondSquared, Units.FeetPerSecondSquared), 
@@ -265,7 +265,7 @@ namespace CanGatewaySetup.Classes
             lookup.Add((Units.CubicInches, Units.Litres),
                        UnitConversion.Create(16387.1m/1000000, 0, 1, 0));
             lookup.Add((Units.CubicInches, Units.UsGallons),
-                       UnitConversion.Create(16387.1m/1000000, 0, 1, 0));
+                       UnitConversion.Create(0.004329m, 0, 1, 0));
 
             lookup.Add((Units.CubicMillimetres, Units.CubicInches),
                        UnitConversion.Create(0.000061024m, 0, 1, 0));
@@ -274,12 +274,12 @@ namespace CanGatewaySetup.Classes
             lookup.Add((Units.CubicMillimetres, Units.Litres),
                        UnitConversion.Create(0.000001m, 0, 1, 0));
             lookup.Add((Units.CubicMillimetres, Units.UsGallons),
-                       UnitConversion.Create(0.000001m, 0, 1, 0));
+                       UnitConversion.Create(0.000000264172m, 0, 1, 0));
 
             lookup.Add((Units.ImperialGallons, Units.CubicInches),
                        UnitConversion.Create(277.419m, 0, 1, 0));
             lookup.Add((Units.ImperialGallons, Units.CubicMillimetres),
-                       UnitConversion.Create(3785000, 0, 1, 0));
+                       UnitConversion.Create(4546090, 0, 1, 0));
             lookup.Add((Units.ImperialGallons, Units.Litres),
                        UnitConversion.Create(4.54609m, 0, 1, 0));
             lookup.Add((Units.ImperialGallons, Units.UsGallons),
@@ -431,7 +431,7 @@ namespace CanGatewaySetup.Classes
             textToUnitsDictionary.Add("ï¿½", Units.Degrees);
             textToUnitsDictionary.Add("ï¿½/s", Units.DegreesPerSecond);
             textToUnitsDictionary.Add("ï¿½c", Units.DegreesCelsius);
-            textToUnitsDictionary.Add("KiloMeterPerHour", Units.KilometresPerHour);
+            textToUnitsDictionary.Add("kilometerperhour", Units.KilometresPerHour);
             textToUnitsDictionary.Add("km / h", Units.KilometresPerHour);
             textToUnitsDictionary.Add("km_/_h", Units.KilometresPerHour);
             textToUnitsDictionary.Add("kmh", Units.KilometresPerHour);
