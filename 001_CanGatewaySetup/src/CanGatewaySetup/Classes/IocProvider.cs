@@ -101,6 +101,7 @@ namespace CanGatewaySetup.Classes
 
         internal void SetModels(MainWindowViewModel mainWindowViewModel, BusConfigCanFdViewModel inboundBusConfigCanFdViewModel, BusConfigCanFdViewModel outboundBusConfigCanFdViewModel)
         {
+            MainViewModel.Workflow = mainWindowViewModel.Workflow;
             MainViewModel.SignalsCollection = mainWindowViewModel.SignalsCollection;
             MainViewModel.BackingCollection = mainWindowViewModel.BackingCollection;
             MainViewModel.OutputMessages = mainWindowViewModel.OutputMessages;
@@ -110,11 +111,13 @@ namespace CanGatewaySetup.Classes
             InboundBusViewModel.SelectedBusRate = inboundBusConfigCanFdViewModel.SelectedBusRate;
             InboundBusViewModel.SelectedDataRate = inboundBusConfigCanFdViewModel.SelectedDataRate;
             InboundBusViewModel.Termination = inboundBusConfigCanFdViewModel.Termination;
+            InboundBusViewModel.Acknowledgement = inboundBusConfigCanFdViewModel.Acknowledgement;
 
             OutboundBusViewModel.CanFdMode = outboundBusConfigCanFdViewModel.CanFdMode;
             OutboundBusViewModel.SelectedBusRate = outboundBusConfigCanFdViewModel.SelectedBusRate;
             OutboundBusViewModel.SelectedDataRate = outboundBusConfigCanFdViewModel.SelectedDataRate;
             OutboundBusViewModel.Termination = outboundBusConfigCanFdViewModel.Termination;
+            OutboundBusViewModel.Acknowledgement = outboundBusConfigCanFdViewModel.Acknowledgement;
 
             InboundBusViewModel.Setup = false;
 
