@@ -1,6 +1,5 @@
-// Stand-in for Melmevo.Utilities' collection extensions: AddRange and RemoveAll on an ObservableCollection.
+// Stand-in for Melmevo.Utilities' collection extensions: RemoveAll on an ObservableCollection.
 using System;
-using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 
@@ -8,14 +7,6 @@ namespace Melmevo.Utilities
 {
     public static class CollectionExtensions
     {
-        public static void AddRange<T>(this ObservableCollection<T> collection, IEnumerable<T> items)
-        {
-            foreach (var item in items.ToList())
-            {
-                collection.Add(item);
-            }
-        }
-
         public static int RemoveAll<T>(this ObservableCollection<T> collection, Func<T, bool> match)
         {
             var removed = collection.Where(match).ToList();
