@@ -97,6 +97,7 @@ namespace CanGatewaySetup.ViewModels
             {
                 Set(nameof(OutputConvertedSignal), ref outputConvertedSignal, value);
                 RaisePropertyChanged(nameof(Description));
+                RaisePropertyChanged(nameof(IsModified));
             }
         }
 
