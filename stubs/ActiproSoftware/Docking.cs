@@ -94,7 +94,8 @@ namespace ActiproSoftware.Windows.Controls.Docking
         public ObservableCollection<ToolWindow> Windows { get; } = new ObservableCollection<ToolWindow>();
     }
 
-    // Shows its Content; it never has a title bar or an options button. The container sizes set its width.
+    // Shows its Content; it never has a title bar or an options button. The container sizes set its width; an unbounded
+    // docked width leaves the width to layout.
     public class ToolWindow : ContentControl
     {
         private Size containerMinSize;
@@ -125,7 +126,7 @@ namespace ActiproSoftware.Windows.Controls.Docking
             set
             {
                 containerDockedSize = value;
-                Width = value.Width;
+                Width = double.IsInfinity(value.Width) ? double.NaN : value.Width;
             }
         }
     }
