@@ -122,7 +122,6 @@ namespace Melmevo.WPF.Controls.CAN.Composite
             editor.SetBinding(property, new Binding(path)
             {
                 Mode = BindingMode.TwoWay,
-                UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged,
                 ValidatesOnExceptions = true,
                 Converter = converter
             });
