@@ -2,6 +2,7 @@ using System.Threading;
 using Newtonsoft.Json;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Messaging;
+using Melmevo.Core;
 using CanGatewaySetup.Classes;
 using CanGatewaySetup.Enums;
 using CanGatewaySetup.Messages;
@@ -102,10 +103,16 @@ namespace CanGatewaySetup.ViewModels
         }
 
         /// <summary>
-        /// True once the signal converter has saved a conversion for this signal.
+        /// True once the signal converter has saved a pair that converts the value: length, byte order, value type,
+        /// factor or offset differ between the source and the output.
         /// </summary>
         [JsonIgnore]
-        public bool IsModified => SourceConvertedSignal != null && OutputConvertedSignal != null;
+        public bool IsModified => SourceConvertedSignal != null && OutputConvertedSignal != null &&
+            (SourceConvertedSignal.Length != OutputConvertedSignal.Length ||
+             SourceConvertedSignal.ByteOrder != OutputConvertedSignal.ByteOrder ||
+             SourceConvertedSignal.ValueType != OutputConvertedSignal.ValueType ||
+             Maths.Compare(SourceConvertedSignal.Factor, OutputConvertedSignal.Factor) != ValueIs.Equal ||
+             Maths.Compare(SourceConvertedSignal.Offset, OutputConvertedSignal.Offset) != ValueIs.Equal);
 
         public bool IsPadded
         {
