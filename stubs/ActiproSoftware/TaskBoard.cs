@@ -105,6 +105,18 @@ namespace ActiproSoftware.Windows.Controls.Views
             DragDrop.DoDragDrop(card, new DataObject(typeof(TaskBoardCard), card), DragDropEffects.Move);
         }
 
+        // While a handler has set Mouse.OverrideCursor (a card that won't fit, say), the drag shows it.
+        protected override void OnGiveFeedback(GiveFeedbackEventArgs e)
+        {
+            base.OnGiveFeedback(e);
+            if (Mouse.OverrideCursor != null)
+            {
+                e.UseDefaultCursors = false;
+                Mouse.SetCursor(Mouse.OverrideCursor);
+                e.Handled = true;
+            }
+        }
+
         protected override void OnDragOver(DragEventArgs e)
         {
             base.OnDragOver(e);
