@@ -645,7 +645,7 @@ namespace CanGatewaySetup.ViewModels
         private void CreateNewMessageExecute()
         {
             OutputMessages.Add(
-                new OutputMessageViewModel { Name = GetNextMessageName(), Identifier = GetNextMessageId(), IsRemovable = false });
+                new OutputMessageViewModel { Name = GetNextMessageName(), Identifier = GetNextMessageId(), SourceMessageId = GetNextNewMessageSourceId(), IsRemovable = false });
 
             RaisePropertyChanged(() => HasOutputMessages);
         }
@@ -777,6 +777,21 @@ namespace CanGatewaySetup.ViewModels
             while (extantMessages.Contains(id))
             {
                 id++;
+            }
+
+            return id;
+        }
+
+        /// <summary>
+        /// A source message id of its own for a new message, so that the cards dropped into it stay there: counted down
+        /// from the top, above every inbound CAN identifier (29 bits, with bit 31 set for an extended one)
+        /// </summary>
+        private uint GetNextNewMessageSourceId()
+        {
+            var id = uint.MaxValue;
+            while (OutputMessages.Any(m => m.SourceMessageId == id))
+            {
+                id--;
             }
 
             return id;
@@ -1114,6 +1129,7 @@ namespace CanGatewaySetup.ViewModels
             BackingCollection.Where(o => o.SourceSignal == message.Signal).ToList().ForEach(m =>
             {
                 BackingCollection.Remove(m);
+                OutputMessages.ToList().ForEach(o => o.Signals.Remove(m));
             });
 
             // Clear up explorer columns
