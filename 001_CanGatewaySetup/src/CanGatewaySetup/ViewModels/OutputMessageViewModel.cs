@@ -176,6 +176,12 @@ namespace CanGatewaySetup.ViewModels
 
         private void ValidateMessageNameExecute(TextChangedEventArgs textChangedEventArgs)
         {
+            // A wheel column shows its wheel's name, which is not edited there
+            if (Wheel != WheelLocation.NonWheel)
+            {
+                return;
+            }
+
             string validationResult = (textChangedEventArgs.Source as TextBox)?.Text;
             Messenger.Default.Send(OutputMessageValidationMessage.Create(this, nameof(Name), validationResult));
         }
