@@ -85,6 +85,9 @@ public class ConfigurationSerialization
             return;
         }
 
+        // Only its collections are wanted: the live view model answers the messages
+        Messenger.Default.Unregister(mainWindowViewModel);
+
         mainWindowViewModel.JsonUnselectCollections();
 
         foreach (var sourceSignal in mainWindowViewModel.BackingCollection.Select(s => s.SourceSignal))

@@ -47,6 +47,14 @@ namespace GalaSoft.MvvmLight.Messaging
             }
         }
 
+        public void Unregister(object recipient)
+        {
+            lock (registrations)
+            {
+                registrations.RemoveAll(r => !r.IsAlive || r.Recipient == recipient);
+            }
+        }
+
         public void Unregister<TMessage>(object recipient, Action<TMessage> action)
         {
             lock (registrations)
