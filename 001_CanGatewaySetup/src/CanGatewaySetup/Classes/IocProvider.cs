@@ -5,6 +5,7 @@ using Melmevo.VehicleCanDatabaseControls.ViewModels;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Linq;
 using System.Runtime.CompilerServices;
 
 namespace CanGatewaySetup.Classes
@@ -121,6 +122,15 @@ namespace CanGatewaySetup.Classes
 
             InboundBusViewModel.Setup = false;
 
+            // The saved output signals refer to the explorer's signals, and the board is laid out from them
+            List<CanFdFullSignal> explorerSignals = MainViewModel.SignalsCollection.GetFileModels().SelectMany(f => f.GetSignals()).ToList();
+            foreach (OutputSignalViewModel outputSignal in MainViewModel.BackingCollection)
+            {
+                outputSignal.SourceSignal = explorerSignals.Find(s => s.Identifier == outputSignal.SourceSignal.Identifier &&
+                    string.Equals(s.Name, outputSignal.SourceSignal.Name)) ?? outputSignal.SourceSignal;
+            }
+
+            MainViewModel.AllocateSignalsToMessages();
             MainViewModel.JsonRefresh();
         }
 
