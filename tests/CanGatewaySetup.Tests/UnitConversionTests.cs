@@ -2,6 +2,7 @@ using CanGatewaySetup.Classes;
 using CanGatewaySetup.Properties;
 using CanGatewaySetup.ViewModels;
 using Melmevo.DataSource;
+using Newtonsoft.Json;
 using Xunit;
 
 namespace CanGatewaySetup.Tests
@@ -49,6 +50,20 @@ namespace CanGatewaySetup.Tests
             Assert.True(output.IsDirty());
             output.MarkClean();
             Assert.False(output.IsDirty());
+        }
+
+        // J15: a saved setup reopens a converted signal from the factor and offset it had before its unit conversion.
+        [Fact]
+        public void SavedUnitConversionIsAppliedAgainToTheOriginalFactorAndOffset()
+        {
+            var conversion = converter.Convert(Resources.Units_DegreesFahrenheit, Resources.Units_DegreesCelsius);
+            var output = Create(Resources.Units_DegreesCelsius);
+            output.ApplyUnitConversion(conversion, true);
+
+            var loaded = JsonConvert.DeserializeObject<ConverterSignalViewModel>(JsonConvert.SerializeObject(output));
+            loaded.ApplyUnitConversion(conversion, true);
+
+            Assert.Equal((output.Factor, output.Offset), (loaded.Factor, loaded.Offset));
         }
 
         [Fact]

@@ -40,7 +40,9 @@ namespace CanGatewaySetup.ViewModels
         private EnumWrapper<DataFormat> selectedValueTypeBackingField;
 
         // Store the original factor/offset so they can be modified and reverted back if the unit conversion is used
+        [JsonProperty]
         private double originalFactor;
+        [JsonProperty]
         private double originalOffset;
 
         private RelayCommand<string> factorOffsetGotKeyboardFocusBackingField;
