@@ -28,6 +28,7 @@ namespace CanGatewaySetup.Classes
 
             // ensure an instance is created
             var forceCreate = ConfigurationSerialization;
+            var forceCreateSerial = SerialViewModel;
         }
 
         private static void RegisterTypes()
