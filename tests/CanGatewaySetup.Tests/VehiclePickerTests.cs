@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using CanGatewaySetup.Classes;
 using GalaSoft.MvvmLight.Messaging;
 using Melmevo.CanPackage;
 using Melmevo.VehicleCanDatabaseControls.Messages;
@@ -66,6 +67,43 @@ namespace CanGatewaySetup.Tests
             Assert.Equal("Audi", message.Make.Name);
             Assert.Equal("A4", message.Model.Name);
             Assert.Equal(new[] { "Wheel Speed FL", "Wheel Speed FR" }, message.Signals.Select(s => s.Type));
+        }
+
+        // J14: Generate output writes each vehicle signal's encrypted data, so every signal of the example database has some.
+        [Fact]
+        public void ExampleDatabaseGivesEachPickedSignalItsEncryptedData()
+        {
+            var folder = AppContext.BaseDirectory;
+            while (!File.Exists(Path.Combine(folder, "CanGatewaySetup.sln")))
+            {
+                folder = Path.GetDirectoryName(folder);
+            }
+            File.Copy(Path.Combine(folder, "001_CanGatewaySetup", "src", "VehicleDatabase", "package.ENC.CAN"), packageFile, true);
+            var picker = new VehiclePickerViewModel { StartsWithFilter = "Wheel Speed" };
+            picker.DatabaseFilename = packageFile;
+
+            picker.SelectedManufacturer = picker.Manufacturers[0];
+            picker.SelectedModel = picker.FilteredModels[0];
+            picker.SelectCommand.Execute(null);
+
+            var signals = Assert.Single(received).Signals.Select(s => s.ToFdFullSignal()).ToList();
+            Assert.Equal(4, signals.Count);
+            Assert.All(signals, s => Assert.NotEmpty(s.EncryptedData));
+        }
+
+        // J16: the update check at start asks for the database version; a package that can't be read is an empty database.
+        [Fact]
+        public void UnreadablePackageIsAnEmptyDatabaseOfVersionZero()
+        {
+            File.WriteAllBytes(packageFile, new byte[] { 0x8B, 0x00, 0x42, 0xFF });
+            var picker = new VehiclePickerViewModel { DatabaseFilename = packageFile };
+            var query = QueryVehicleDbVersionMessage.Create(this);
+
+            Messenger.Default.Send(query);
+
+            Assert.Equal((0, 0), (query.FileFormat, (int)query.Version));
+            Assert.Equal("Vehicle database version 0.0", picker.VehicleDatabaseVersion);
+            Assert.Empty(picker.Manufacturers);
         }
 
         [Fact]
