@@ -554,7 +554,11 @@ namespace CanGatewaySetup.ViewModels
             });
 
             fileModel.Children = new ObservableCollection<TreeNodeModel>(fullSignals.Select(s => s.s.Group).Distinct().Select(m => new MessageModel(m, fullSignals.Where(s => s.s.Group == m).Select(s => s.s))));
-            SignalsCollection.Children.Add(fileModel);
+            if (!SignalsCollection.Children.Contains(fileModel))
+            {
+                SignalsCollection.Children.Add(fileModel);
+            }
+
             fileModel = SignalsCollection.GetVehicleFileModel();
             fileModel.IsExpanded = true;
 
@@ -927,7 +931,7 @@ namespace CanGatewaySetup.ViewModels
 
             var tempPath = Path.Combine(Path.GetTempPath(), Path.GetTempFileName());
             File.WriteAllText(tempPath, iniContent);
-            File.Move(tempPath, Path.Combine(gatewayDriveLetter ?? string.Empty, "GWCONFIG.INI"));
+            File.Move(tempPath, Path.Combine(gatewayDriveLetter ?? string.Empty, "GWCONFIG.INI"), true);
         }
 
         private bool GatewayHasSupportedFirmware(string gatewayDriveLetter)
