@@ -68,7 +68,6 @@ namespace CanGatewaySetup
 
         private void OnWindowLoaded(object sender, RoutedEventArgs e)
         {
-            CheckForUpdatesAutomaticallyCheckBox.IsChecked = Settings.Default.CheckForUpdatesAutomatically;
             IocProvider.Instance.MainViewModel.CheckForUpdatesCommand.Execute(null);
         }
 
