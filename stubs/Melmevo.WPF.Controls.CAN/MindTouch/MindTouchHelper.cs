@@ -1,14 +1,13 @@
-// Stand-in for Melmevo.Core.MindTouch (the maker's help site): its command opens the help page of a content id in the browser.
+// Stand-in for Melmevo.Core.MindTouch (the maker's help site, which is not part of this build): its command shows which
+// help page (content id) was asked for.
 using System;
-using System.Diagnostics;
+using System.Windows;
 using System.Windows.Input;
 
 namespace Melmevo.Core.MindTouch
 {
     public static class MindTouchHelper
     {
-        private const string HelpSite = "https://help.melmevo.com/";
-
         public static ICommand MindTouchLaunchCommand { get; } = new LaunchCommand();
 
         private sealed class LaunchCommand : ICommand
@@ -28,7 +27,8 @@ namespace Melmevo.Core.MindTouch
             {
                 if (CanExecute(parameter))
                 {
-                    Process.Start(new ProcessStartInfo(HelpSite + Uri.EscapeDataString((string)parameter)) { UseShellExecute = true });
+                    MessageBox.Show($"Help page \"{parameter}\" was asked for. The help site is not part of this build.", "Help",
+                        MessageBoxButton.OK, MessageBoxImage.Information);
                 }
             }
         }
