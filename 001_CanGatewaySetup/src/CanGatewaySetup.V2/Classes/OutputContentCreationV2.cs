@@ -134,7 +134,7 @@ namespace CanGatewaySetup.Classes
                         int length = arrangedSignal.ByteOrder == ByteOrder.Intel ? arrangedSignal.SignalLayout.Count : (int)arrangedSignal.Length;
                         outInboundStringBuilder.AppendLine($"SIG={index},{inboundCanId},{inboundStartBit.IniStandard},{length}");
 
-                        StartBits outboundStartBit = signalViewModel.IsPinned
+                        StartBits outboundStartBit = signalViewModel.OutputConvertedSignal != null
                             ? startBitService.DetermineSignalStartBit(messageViewModel, signalViewModel.OutputConvertedSignal)
                             : startBitService.DetermineSignalStartBit(messageViewModel, signalViewModel.SourceSignal);
 
