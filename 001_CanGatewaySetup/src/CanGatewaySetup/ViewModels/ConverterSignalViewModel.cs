@@ -174,12 +174,11 @@ namespace CanGatewaySetup.ViewModels
                 }
 
 
+                StartBitChangedWithFocus = startBitHasKeyboardFocus;
                 if (!Set(nameof(StartBit), ref startBitBackingField, value))
                 {
                     return;
                 }
-
-                StartBitChangedWithFocus = startBitHasKeyboardFocus;
             }
 
             get => startBitBackingField;
