@@ -2,6 +2,7 @@ using CanGatewaySetup.Classes;
 using CanGatewaySetup.Messages;
 using CanGatewaySetup.ViewModels;
 using GalaSoft.MvvmLight.Messaging;
+using Melmevo.DataSource;
 using Xunit;
 
 namespace CanGatewaySetup.Tests
@@ -20,12 +21,27 @@ namespace CanGatewaySetup.Tests
 
             Messenger.Default.Send(SignalConvertedMessage.Create(this, ConverterSignalViewModel.Create(source), renamed), signal.Id);
             var renamedIsModified = signal.IsModified;
-            var scaled = ConverterSignalViewModel.CreatePinnable(source, true);
-            scaled.Factor = 0.1;
-            Messenger.Default.Send(SignalConvertedMessage.Create(this, ConverterSignalViewModel.Create(source), scaled), signal.Id);
+            var lengthened = ConverterSignalViewModel.CreatePinnable(source, true);
+            lengthened.Length = 32;
+            Messenger.Default.Send(SignalConvertedMessage.Create(this, ConverterSignalViewModel.Create(source), lengthened), signal.Id);
 
             Assert.False(renamedIsModified);
             Assert.True(signal.IsModified);
+            Assert.Equal("Speed (32 bits)", signal.Description);
+        }
+
+        // The converter pins a start bit typed in its box (SignalConverterViewModel reads the flag on StartBit's change).
+        [Fact]
+        public void AStartBitTypedInTheConverterIsSeenAsTypedWhenItChanges()
+        {
+            var output = ConverterSignalViewModel.CreatePinnable(new CanFdFullSignal { Name = "Speed", Length = 16, ByteOrder = ByteOrder.Intel }, true);
+            bool? changedWithFocus = null;
+            output.PropertyChanged += (s, e) => changedWithFocus = e.PropertyName == nameof(output.StartBit) ? output.StartBitChangedWithFocus : changedWithFocus;
+
+            output.StartBitGotKeyboardFocusExecute("True");
+            output.StartBit = 40;
+
+            Assert.True(changedWithFocus);
         }
     }
 }

@@ -165,7 +165,7 @@ namespace CanGatewaySetup.ViewModels
         // For presentation on the signal card: the source signal's name comes first
         [JsonIgnore]
         public string Description => OutputConvertedSignal == null || OutputConvertedSignal.Name == SourceSignal.Name
-            ? $"{SourceSignal.Name} ({SourceSignal.Length} bits)"
+            ? $"{SourceSignal.Name} ({OutputConvertedSignal?.Length ?? SourceSignal.Length} bits)"
             : $"{SourceSignal.Name} > {OutputConvertedSignal.Name} ({OutputConvertedSignal.Length} bits)";
 
         #endregion
