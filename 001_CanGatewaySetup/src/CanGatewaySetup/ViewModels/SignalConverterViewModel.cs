@@ -266,7 +266,7 @@ namespace CanGatewaySetup.ViewModels
         private void ConvertUnits(TextChangedEventArgs e)
         {
             var baseVm = e.Source as TextBox;
-            if (baseVm == null) return;
+            if (baseVm == null || this.loading) return;
 
             e.Handled = true;
 
