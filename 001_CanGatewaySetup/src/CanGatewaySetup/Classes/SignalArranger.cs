@@ -416,7 +416,7 @@ namespace CanGatewaySetup.Classes
                 bool bypassSignalLayout = false;
                 if (requiresPadding || arrangeSignal.BypassSignalLayout)
                 {
-                    if (signalLayout.Any())
+                    if (signalLayout.Count >= arrangeSignal.Length)
                     {
                         // Only do the following if its being used in its entirety
                         if (signalLayout.Take(arrangeSignal.Length).All(b => b.IsUsed && !b.IsUnusable))
@@ -488,7 +488,7 @@ namespace CanGatewaySetup.Classes
 
             if (collisions.Any())
             {
-                for (int i = 0; i < this.defaultSize; i++)
+                for (int i = 0; i < message.Count; i++)
                 {
                     message[i].HasError = message[i].Ids.Intersect(collisions).Any();
                 }
