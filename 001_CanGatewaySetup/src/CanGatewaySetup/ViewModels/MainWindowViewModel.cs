@@ -422,7 +422,7 @@ namespace CanGatewaySetup.ViewModels
             //Multi file support
             fileModel = new FileModel
             {
-                Name = Path.GetFileNameWithoutExtension(filePath),
+                Name = filePath,
                 Children = new ObservableCollection<TreeNodeModel>(signals.Select(s => s.Group).Distinct().Select(m => new MessageModel(m, signals.Where(s => s.Group == m))))
             };
 
