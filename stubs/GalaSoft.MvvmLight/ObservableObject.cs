@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq.Expressions;
 using System.Runtime.CompilerServices;
-using GalaSoft.MvvmLight.Messaging;
 
 namespace GalaSoft.MvvmLight
 {
@@ -54,18 +53,7 @@ namespace GalaSoft.MvvmLight
     {
         protected bool Set<T>(string propertyName, ref T field, T newValue, bool broadcast)
         {
-            var oldValue = field;
-            if (!Set(propertyName, ref field, newValue))
-            {
-                return false;
-            }
-
-            if (broadcast)
-            {
-                Messenger.Default.Send(new PropertyChangedMessage<T>(this, oldValue, newValue, propertyName));
-            }
-
-            return true;
+            return Set(propertyName, ref field, newValue);
         }
     }
 }

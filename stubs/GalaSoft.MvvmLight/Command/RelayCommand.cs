@@ -69,18 +69,7 @@ namespace GalaSoft.MvvmLight.Command
 
         private static T Convert(object parameter)
         {
-            if (parameter == null)
-            {
-                return default;
-            }
-
-            if (parameter is T value)
-            {
-                return value;
-            }
-
-            var type = Nullable.GetUnderlyingType(typeof(T)) ?? typeof(T);
-            return (T)System.Convert.ChangeType(parameter, type, System.Globalization.CultureInfo.InvariantCulture);
+            return parameter is T value ? value : default;
         }
     }
 }

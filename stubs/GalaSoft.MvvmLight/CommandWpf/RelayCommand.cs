@@ -5,7 +5,7 @@ namespace GalaSoft.MvvmLight.CommandWpf
 {
     public class RelayCommand<T> : GalaSoft.MvvmLight.Command.RelayCommand<T>
     {
-        public RelayCommand(Action<T> execute, Func<T, bool> canExecute = null) : base(execute, canExecute)
+        public RelayCommand(Action<T> execute) : base(execute)
         {
         }
     }

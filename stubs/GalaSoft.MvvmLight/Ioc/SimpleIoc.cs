@@ -1,7 +1,6 @@
 // Stand-in for MVVM Light's SimpleIoc (GalaSoft.MvvmLight.Ioc): makes one instance per registered type and per key.
 using System;
 using System.Collections.Generic;
-using System.Linq;
 
 namespace GalaSoft.MvvmLight.Ioc
 {
@@ -55,8 +54,7 @@ namespace GalaSoft.MvvmLight.Ioc
                     throw new InvalidOperationException($"Type not found in cache: {serviceType.FullName}.");
                 }
 
-                var constructor = implementation.GetConstructors().OrderBy(c => c.GetParameters().Length).First();
-                instance = constructor.Invoke(constructor.GetParameters().Select(p => GetInstance(p.ParameterType, null)).ToArray());
+                instance = Activator.CreateInstance(implementation);
                 instances[(serviceType, key)] = instance;
                 return instance;
             }

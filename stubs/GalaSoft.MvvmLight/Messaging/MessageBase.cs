@@ -12,13 +12,6 @@ namespace GalaSoft.MvvmLight.Messaging
             Sender = sender;
         }
 
-        public MessageBase(object sender, object target) : this(sender)
-        {
-            Target = target;
-        }
-
         public object Sender { get; protected set; }
-
-        public object Target { get; protected set; }
     }
 }

@@ -67,7 +67,6 @@ namespace GalaSoft.MvvmLight.Messaging
         {
             private readonly WeakReference recipient;
             private readonly WeakReference target;
-            private readonly Delegate staticAction;
 
             public Registration(Type messageType, object recipient, object token, Delegate action)
             {
@@ -75,14 +74,7 @@ namespace GalaSoft.MvvmLight.Messaging
                 Token = token;
                 Method = action.Method;
                 this.recipient = new WeakReference(recipient);
-                if (action.Target == null)
-                {
-                    staticAction = action;
-                }
-                else
-                {
-                    target = new WeakReference(action.Target);
-                }
+                target = new WeakReference(action.Target);
             }
 
             public Type MessageType { get; }
@@ -93,16 +85,10 @@ namespace GalaSoft.MvvmLight.Messaging
 
             public object Recipient => recipient.Target;
 
-            public bool IsAlive => recipient.IsAlive && (staticAction != null || target.IsAlive);
+            public bool IsAlive => recipient.IsAlive && target.IsAlive;
 
             public void Invoke(object message)
             {
-                if (staticAction != null)
-                {
-                    staticAction.DynamicInvoke(message);
-                    return;
-                }
-
                 var actionTarget = target.Target;
                 if (actionTarget != null)
                 {
