@@ -97,7 +97,6 @@ namespace CanGatewaySetup.Classes
             var arranger = new SignalArranger(MessageSize.CanFd);
             foreach (OutputMessageViewModel messageViewModel in messages)
             {
-                bool hundredPercentSelected = messageViewModel.Signals.All(s => ((CanSignal)s.SourceSignal).MultiplexorType != MultiplexorType.Multiplexor);
                 uint messageDlc = this.CalculateMessageDlc(messageViewModel);
 
                 var startBitService = IocProvider.Instance.StartBitService;
@@ -138,7 +137,7 @@ namespace CanGatewaySetup.Classes
                             ? startBitService.DetermineSignalStartBit(messageViewModel, signalViewModel.OutputConvertedSignal)
                             : startBitService.DetermineSignalStartBit(messageViewModel, signalViewModel.SourceSignal);
 
-                        outOutboundStringBuilder.AppendLine($"OUT={outboundCanId},{index++},{(hundredPercentSelected ? inboundStartBit.IniStandard : outboundStartBit.IniStandard)},{length}");
+                        outOutboundStringBuilder.AppendLine($"OUT={outboundCanId},{index++},{outboundStartBit.IniStandard},{length}");
 
                         this.SetCanSignal(ref canFdSignal, messageViewModel, signalViewModel.SourceSignal, messageDlc, outboundStartBit.Dbc);
 
