@@ -134,13 +134,13 @@ namespace CanGatewaySetup.Classes
             List<ArrangeSignal> previousSignalModifiedList = new List<ArrangeSignal>();
 
             List<(uint, List<BitWrapper>)> message = new List<(uint, List<BitWrapper>)>();
-            List<long> canCollisions;
+            List<long> canCollisions = new List<long>();
             List<ArrangeSignal> modifiedSignalsToArrange;
             do
             {
                 MessageSize inboundMessageSize = IocProvider.Instance.InboundBusViewModel.CanFdMode == true ? MessageSize.CanFd : MessageSize.Can;
                 var (message1, canCollisions1) = this.ArrangeSignals(ref signalsToArrange, inboundMessageSize);
-                canCollisions = canCollisions1;
+                canCollisions.AddRange(canCollisions1);
 
                 if (message1 != null)
                 {
