@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Diagnostics;
+using System.Globalization;
 using System.Linq;
 using System.Reflection;
 using System.Text;
@@ -243,7 +244,7 @@ namespace CanGatewaySetup.Classes
                         StartBits inboundStartBit = startBitService.DetermineSignalStartBit(inboundBitWrappers, signalViewModel.SourceSignal);
                         string id = this.FormatIdentifier(signalViewModel.SourceSignal.Identifier, ((CanSignal)signalViewModel.SourceSignal).IsExtended);
 
-                        outInboundStringBuilder.AppendLine($"INCHANNEL={wheelIndex},{id},{inboundStartBit.IniConversion},{signalViewModel.SourceSignal.Length},{factor},{offset},{FormatFlags(flags)}");
+                        outInboundStringBuilder.AppendLine(CultureInfo.InvariantCulture, $"INCHANNEL={wheelIndex},{id},{inboundStartBit.IniConversion},{signalViewModel.SourceSignal.Length},{factor},{offset},{FormatFlags(flags)}");
                     }
 
                     serialOutboundStringBuilder.Append($"{wheelIndex},{serialFactor},{minimum},");
@@ -332,14 +333,14 @@ namespace CanGatewaySetup.Classes
         private int CalculateFlags(CanFdFullSignal signal)
         {
             int[] dataFormatFlags = { 0, 64, 32, 1, 2 };
-            int flags = dataFormatFlags[(int)signal.DataFormat] + (int)signal.ByteOrder;
+            int flags = dataFormatFlags[(int)signal.DataFormat] + (int)signal.ByteOrder * 128;
 
-            return flags == 1 ? 128 : 0;
+            return flags;
         }
 
         private void GenerateEncChannel(ref StringBuilder inboundStringBuilder, int index, string encryptedSignal, double inboundFactor, double inboundOffset)
         {
-            inboundStringBuilder.AppendLine($"ENCCHANNEL={index},{encryptedSignal},{inboundFactor},{inboundOffset}");
+            inboundStringBuilder.AppendLine(CultureInfo.InvariantCulture, $"ENCCHANNEL={index},{encryptedSignal},{inboundFactor},{inboundOffset}");
         }
 
         private void GenerateInChannel(ref StringBuilder inboundStringBuilder, int index, string canId, ConverterSignalViewModel inboundSignalViewModel, uint inboundStartBit, UnitConversion unitConversion)
@@ -361,7 +362,7 @@ namespace CanGatewaySetup.Classes
                 startBit = converterSignalViewModel.StartBit ?? uint.MaxValue;
             }
 
-            return $"{tag}={index},{canId},{startBit},{converterSignalViewModel.Length},{factor},{offset},{FormatFlags(this.GetFlagsValue(converterSignalViewModel))}";
+            return string.Create(CultureInfo.InvariantCulture, $"{tag}={index},{canId},{startBit},{converterSignalViewModel.Length},{factor},{offset},{FormatFlags(this.GetFlagsValue(converterSignalViewModel))}");
         }
 
         private void SetCanSignal(ref CanFdFullSignal canFdFullSignal, OutputMessageViewModel messageViewModel, ConverterSignalViewModel outboundSignalViewModel, uint messageDlc, uint startBit)

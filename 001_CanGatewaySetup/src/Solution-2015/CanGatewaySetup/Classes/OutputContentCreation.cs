@@ -6,6 +6,7 @@ using Melmevo.DataSource;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Globalization;
 using System.Linq;
 using System.Text;
 
@@ -129,7 +130,7 @@ namespace CanGatewaySetup.Classes
 
                     if (signal.IsModified)
                     {
-                        inputInit.AppendLine(string.Format("INCHANNEL={0},0x{1},{2},{3},{4},{5},{6}",
+                        inputInit.AppendLine(string.Format(CultureInfo.InvariantCulture, "INCHANNEL={0},0x{1},{2},{3},{4},{5},{6}",
                             channelCounter,
                             sourceIdentifierString,
                             sourceStartBit,
@@ -162,7 +163,7 @@ namespace CanGatewaySetup.Classes
                     uint outputStartBit = (uint)((signal.OutputConvertedSignal?.ByteOrder ?? signal.SourceSignal.ByteOrder) == ByteOrder.Motorola ? item.CanBusPosition : item.MotorolaPosition);
                     if (signal.IsModified)
                     {
-                        outputIni.AppendLine(string.Format("CHANNELOUT={0},0x{1},{2},{3},{4},{5},{6}",
+                        outputIni.AppendLine(string.Format(CultureInfo.InvariantCulture, "CHANNELOUT={0},0x{1},{2},{3},{4},{5},{6}",
                             channelCounter++,
                             outputIdentifierString,
                             outputStartBit,
@@ -279,7 +280,7 @@ namespace CanGatewaySetup.Classes
                     {
                         string sourceIdentifierString = this.FormatIdentifier(signal.SourceSignal.Identifier, signal.SourceSignal.IsExtended);
 
-                        inputInit.AppendLine(string.Format("INCHANNEL={0},0x{1},{2},{3},{4},{5},{6}",
+                        inputInit.AppendLine(string.Format(CultureInfo.InvariantCulture, "INCHANNEL={0},0x{1},{2},{3},{4},{5},{6}",
                             counter,
                             sourceIdentifierString,
                             outputStartBit,
@@ -290,20 +291,20 @@ namespace CanGatewaySetup.Classes
                     }
                     else
                     {
-                        inputInit.AppendLine(string.Format("ENCCHANNEL={0},{1},{2},{3}",
+                        inputInit.AppendLine(string.Format(CultureInfo.InvariantCulture, "ENCCHANNEL={0},{1},{2},{3}",
                             counter,
                             string.Join(string.Empty, signal.SourceSignal.EncryptedData.Select(x => x.ToString("X2"))),
                             sourceScalar,
                             sourceOffset));
                     }
 
-                    serialIni.Append($"{counter},{scaledSourceScalar},{outputOffset},");
+                    serialIni.Append(CultureInfo.InvariantCulture, $"{counter},{scaledSourceScalar},{outputOffset},");
 
                     string outputIdentifierString = "0x" + this.FormatIdentifier(message.Identifier, message.Extended);
                     uint halfWordCount = 0;
                     uint outputSignalSize = 32;
 
-                    outputIni.AppendLine(string.Format("CHANNELOUT={0},{1},{2},{3},{4},{5},{6}",
+                    outputIni.AppendLine(string.Format(CultureInfo.InvariantCulture, "CHANNELOUT={0},{1},{2},{3},{4},{5},{6}",
                             counter,
                             outputIdentifierString,
                             halfWordCount,
@@ -393,9 +394,7 @@ namespace CanGatewaySetup.Classes
         private int CalculateFlags(CanFdFullSignal signal)
         {
             int[] dataFormat = { 0, 64, 32, 1, 2 };
-            return dataFormat[(int)signal.DataFormat] + (int)signal.ByteOrder != 1 ?
-                0 :
-                128;
+            return dataFormat[(int)signal.DataFormat] + (int)signal.ByteOrder * 128;
         }
     }
 }
