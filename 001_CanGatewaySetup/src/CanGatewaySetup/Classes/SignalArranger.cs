@@ -92,7 +92,7 @@ namespace CanGatewaySetup.Classes
         {
             List<ArrangeSignal> singal = new List<ArrangeSignal>() { arrangeSignal };
             var (message, _, _) = ArrangeSignals(singal, 256);
-            return message.First().Item2;
+            return message.FirstOrDefault().Item2 ?? this.CreateMessage();
         }
 
         /// <summary>
