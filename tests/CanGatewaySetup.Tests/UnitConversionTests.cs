@@ -17,10 +17,12 @@ namespace CanGatewaySetup.Tests
         {
             var conversion = converter.Convert("KiloMeterPerHour", Resources.Units_MilesPerHour.ToUpperInvariant());
             var gravity = converter.Convert(Resources.Units_GUnits, Resources.Units_FeetPerSecondSquared);
+            var pressure = converter.Convert(Resources.Units_PoundsPerSquareInch, Resources.Units_KiloPascals);
 
             Assert.Equal((true, true, true), (conversion.IsValid, conversion.InputRecognised, conversion.OutputRecognised));
             Assert.Equal((0.621371m, 0m, 1m, 0m), (conversion.InputFactor, conversion.InputOffset, conversion.OutputFactor, conversion.OutputOffset));
             Assert.Equal((1m, 0m), (gravity.OutputFactor, gravity.OutputOffset));
+            Assert.Equal(6.89476m, pressure.InputFactor);
         }
 
         [Fact]

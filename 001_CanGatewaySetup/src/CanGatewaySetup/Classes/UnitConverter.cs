@@ -191,7 +191,7 @@ namespace CanGatewaySetup.Classes
             lookup.Add((Units.PoundsPerSquareInch, Units.Bar), 
                 UnitConversion.Create(0.06894757M, 0, 1, 0));
             lookup.Add((Units.PoundsPerSquareInch, Units.KiloPascals), 
-                UnitConversion.Create(6894.76M, 0, 1, 0));
+                UnitConversion.Create(6.89476M, 0, 1, 0));
             lookup.Add((Units.PoundsPerSquareInch, Units.Millibar), 
                 UnitConversion.Create(68.94757M, 0, 1, 0)); 
             
