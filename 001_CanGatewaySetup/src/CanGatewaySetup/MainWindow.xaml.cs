@@ -25,6 +25,7 @@ using System.Windows.Threading;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Threading;
+using System.Threading.Tasks;
 using System.Timers;
 
 namespace CanGatewaySetup
@@ -375,7 +376,7 @@ namespace CanGatewaySetup
             {
                 signal.OutputConvertedSignal.IsPinned = false;
             }
-            new System.Threading.Timer(x => UpdateSignalPositions(), null, 500, Timeout.Infinite);
+            Task.Delay(500).ContinueWith(t => UpdateSignalPositions(), TaskScheduler.FromCurrentSynchronizationContext());
 
             void UpdateSignalPositions()
             {
