@@ -952,7 +952,7 @@ namespace CanGatewaySetup.ViewModels
                 return false;
             }
             var match = Regex.Match(File.ReadAllText(readmePath), @"<p>Application\s<b>(\d+\.\d+\.\d+)");
-            if (match.Groups.Count != 2)
+            if (!match.Success)
             {
                 return false;
             }
