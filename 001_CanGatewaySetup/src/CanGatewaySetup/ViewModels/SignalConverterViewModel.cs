@@ -529,7 +529,7 @@ namespace CanGatewaySetup.ViewModels
             else if (this.OutputSignalViewModel.ValueType == DataFormat.Double)
                 return double.MinValue;
             else if (this.OutputSignalViewModel.ValueType != DataFormat.Unsigned)
-                return (Math.Pow(2, this.OutputSignalViewModel.Length - 1) - 1) * -1;
+                return (Math.Pow(2, this.OutputSignalViewModel.Length - 1) - (this.OutputSignalViewModel.ValueType == DataFormat.Signed ? 0 : 1)) * -1;
             return 0;
         }
 
