@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using CanGatewaySetup.Classes;
 using Melmevo.DataSource;
+using Newtonsoft.Json;
 using Xunit;
 
 namespace CanGatewaySetup.Tests
@@ -30,10 +31,15 @@ namespace CanGatewaySetup.Tests
             var motorola = service.DetermineSignalStartBit(bits, new CanFdFullSignal { Name = "Speed", ByteOrder = ByteOrder.Motorola });
             var intel = service.DetermineSignalStartBit(bits, new CanFdFullSignal { Name = "Rpm", ByteOrder = ByteOrder.Intel });
             var missing = service.DetermineSignalStartBit(bits, new CanFdFullSignal { Name = "Yaw", ByteOrder = ByteOrder.Intel });
+            // J15: a saved setup's bit layout loads back with its positions and one owner a bit
+            var loaded = JsonConvert.DeserializeObject<List<BitWrapper>>(JsonConvert.SerializeObject(bits));
+            var loadedMotorola = service.DetermineSignalStartBit(loaded, new CanFdFullSignal { Name = "Speed", ByteOrder = ByteOrder.Motorola });
 
             Assert.Equal((4u, 8u, 3u, 8u), (motorola.IniStandard, motorola.IniConversion, motorola.Dbc, motorola.Ui));
             Assert.Equal((16u, 16u, 20u, 20u), (intel.IniStandard, intel.IniConversion, intel.Dbc, intel.Ui));
             Assert.Equal((uint.MaxValue, uint.MaxValue), (missing.IniStandard, missing.Dbc));
+            Assert.Equal((motorola.IniStandard, motorola.Dbc), (loadedMotorola.IniStandard, loadedMotorola.Dbc));
+            Assert.Equal(bits.Select(b => b.Names.Count), loaded.Select(b => b.Names.Count));
         }
 
         private static void Use(IEnumerable<BitWrapper> bits, string name)

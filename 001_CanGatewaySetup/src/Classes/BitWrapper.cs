@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using Newtonsoft.Json;
 using System.Runtime.CompilerServices;
+using System.Runtime.Serialization;
 using System.Linq;
 
 namespace CanGatewaySetup.Classes
@@ -12,6 +13,7 @@ namespace CanGatewaySetup.Classes
         public event PropertyChangedEventHandler PropertyChanged;
 
         private int motorolaPosition;
+        [JsonProperty]
         public int MotorolaPosition
         {
             get => motorolaPosition;
@@ -24,6 +26,7 @@ namespace CanGatewaySetup.Classes
         }
 
         private int canBusPosition;
+        [JsonProperty]
         public int CanBusPosition
         {
             get => canBusPosition;
@@ -36,6 +39,7 @@ namespace CanGatewaySetup.Classes
         }
 
         private readonly List<string> names;
+        [JsonIgnore]
         public string Name
         {
             get => names.First();
@@ -48,6 +52,7 @@ namespace CanGatewaySetup.Classes
         public List<string> Names => names;
 
         private readonly List<long> ids;
+        [JsonIgnore]
         public long Id
         {
             get => ids[0];
@@ -82,6 +87,14 @@ namespace CanGatewaySetup.Classes
         public static BitWrapper Create(int motorolaPosition, int canBusPosition, string name)
         {
             return new BitWrapper(motorolaPosition, canBusPosition, name);
+        }
+
+        // The saved Names and Ids replace the constructor's placeholders
+        [OnDeserializing]
+        private void OnDeserializing(StreamingContext context)
+        {
+            names.Clear();
+            ids.Clear();
         }
 
         public bool IsSelected
