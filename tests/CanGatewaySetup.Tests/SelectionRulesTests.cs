@@ -26,6 +26,7 @@ namespace CanGatewaySetup.Tests
             var root = new TreeNodeModel { Children = { new FileModel { Children = { brakes, engine } } } };
             brakes.Children[0].IsChecked = true;
             brakes.Children[2].IsChecked = true;
+            ((SignalModel)brakes.Children[0]).Signal.Group = "Chassis";
 
             root.SetMessageSelectedCount();
 

@@ -47,7 +47,7 @@ namespace CanGatewaySetup.Classes
                 
                 message.Identifier = messageIdentifier.id;
 
-                var messageName = signals.Select(s => s.Signal.Group).Distinct().Select((group, count) => (group, signals.Count(s => string.Equals(s.Signal.Group, group, System.StringComparison.InvariantCultureIgnoreCase)))).OrderBy(s => s.Item2).FirstOrDefault();
+                var messageName = signals.Select(s => s.Signal.Group).Distinct().Select((group, count) => (group, signals.Count(s => string.Equals(s.Signal.Group, group, System.StringComparison.InvariantCultureIgnoreCase)))).OrderByDescending(s => s.Item2).FirstOrDefault();
                 
                 message.Name = messageName.group;
                 
