@@ -38,7 +38,7 @@ public class ConfigurationSerialization
     {
         string rawDirectory = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
         DirectoryInfo info = Directory.CreateDirectory(rawDirectory);
-        StreamWriter sw = File.CreateText(Path.Combine(info.FullName, Path.GetRandomFileName()));
+        using StreamWriter sw = File.CreateText(Path.Combine(info.FullName, Path.GetRandomFileName()));
         sw.AutoFlush = true;
         JsonTextWriter writer = new JsonTextWriter(sw);
         writer.AutoCompleteOnClose = true;
@@ -57,13 +57,9 @@ public class ConfigurationSerialization
         
         writer.Close();
 
-        if (File.Exists(filename))
-        {
-            File.Delete(filename);
-        }
         string tempFile = Path.Combine(Path.GetTempPath(), $"{Path.GetRandomFileName()}");
         ZipFile.CreateFromDirectory(info.FullName, tempFile);
-        File.Move(tempFile, filename);
+        File.Move(tempFile, filename, true);
         Directory.Delete(rawDirectory, true);
     }
 
@@ -74,9 +70,11 @@ public class ConfigurationSerialization
         ZipFile.ExtractToDirectory(filename, rawDirectory);
         if (!info.GetFiles().Any())
         {
+            Directory.Delete(rawDirectory, true);
             return;
         }
         var jRoot = JObject.Parse(File.ReadAllText(info.GetFiles().First().FullName));
+        Directory.Delete(rawDirectory, true);
         JToken element = jRoot["MainViewModel"];
 
         MainWindowViewModel mainWindowViewModel = element?.ToObject<MainWindowViewModel>();

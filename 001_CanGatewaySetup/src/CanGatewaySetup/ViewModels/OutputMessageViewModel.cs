@@ -105,7 +105,12 @@ namespace CanGatewaySetup.ViewModels
         public ObservableCollection<OutputSignalViewModel> Signals
         {
             get => signals ?? (signals = new ObservableCollection<OutputSignalViewModel>());
-            set => Set(nameof(Signals), ref signals, value);
+            set
+            {
+                Signals.CollectionChanged -= Signals_CollectionChanged;
+                Set(nameof(Signals), ref signals, value);
+                Signals.CollectionChanged += Signals_CollectionChanged;
+            }
         }
 
         // For presentation in the table

@@ -38,7 +38,7 @@ namespace CanGatewaySetup.Controls.Explorer
             DependencyProperty.Register(nameof(DataFilter), typeof(DataFilterBase), typeof(CanMessageExplorer));
 
         public static readonly DependencyProperty FilterTextProperty =
-            DependencyProperty.Register(nameof(FilterText), typeof(string), typeof(TextBox));
+            DependencyProperty.Register(nameof(FilterText), typeof(string), typeof(CanMessageExplorer));
 
         public static readonly DependencyProperty MessageDataProperty =
             DependencyProperty.Register(nameof(MessageData), typeof(TreeNodeModel), typeof(CanMessageExplorer));
