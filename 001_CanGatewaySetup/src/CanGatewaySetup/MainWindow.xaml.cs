@@ -24,7 +24,6 @@ using System.Windows.Input;
 using System.Windows.Threading;
 using System.Linq;
 using System.Runtime.CompilerServices;
-using System.Threading;
 using System.Threading.Tasks;
 using System.Timers;
 

@@ -333,9 +333,7 @@ namespace CanGatewaySetup.Classes
         private int CalculateFlags(CanFdFullSignal signal)
         {
             int[] dataFormatFlags = { 0, 64, 32, 1, 2 };
-            int flags = dataFormatFlags[(int)signal.DataFormat] + (int)signal.ByteOrder * 128;
-
-            return flags;
+            return dataFormatFlags[(int)signal.DataFormat] + (int)signal.ByteOrder * 128;
         }
 
         private void GenerateEncChannel(ref StringBuilder inboundStringBuilder, int index, string encryptedSignal, double inboundFactor, double inboundOffset)
