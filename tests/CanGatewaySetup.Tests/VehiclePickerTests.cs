@@ -78,7 +78,7 @@ namespace CanGatewaySetup.Tests
             {
                 folder = Path.GetDirectoryName(folder);
             }
-            File.Copy(Path.Combine(folder, "001_CanGatewaySetup", "src", "VehicleDatabase", "package.ENC.CAN"), packageFile, true);
+            File.Copy(Path.Combine(folder, "src", "CanGatewaySetup", "VehicleDatabase", "package.ENC.CAN"), packageFile, true);
             var picker = new VehiclePickerViewModel { StartsWithFilter = "Wheel Speed" };
             picker.DatabaseFilename = packageFile;
 
