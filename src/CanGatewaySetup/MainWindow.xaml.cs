@@ -228,7 +228,7 @@ namespace CanGatewaySetup
             }
 
             CanSignalEditorControl control = new CanSignalEditorControl { OriginalSignal = signal };
-            DisplayToolWindow(control, "EditorControlKey", message.Signal == null ? Properties.Resources.AddSignal : Properties.Resources.EditSignal, 1);
+            DisplayToolWindow(control, Constants.SignalEditorKey, message.Signal == null ? Properties.Resources.AddSignal : Properties.Resources.EditSignal, 1);
         }
 
         private void Handle(HideSignalEditorMessage message)
@@ -239,10 +239,10 @@ namespace CanGatewaySetup
 
         private void Handle(ShowVehicleCanMessage message)
         {
-            IocProvider.Instance.VehicleViewModel.StartsWithFilter = "Wheel Speed";
+            IocProvider.Instance.VehicleViewModel.StartsWithFilter = Constants.WheelSpeed;
             IocProvider.Instance.VehicleViewModel.HideNonMatchingSignals = true;
             VehicleCanSelectionControl control = new VehicleCanSelectionControl();
-            DisplayToolWindow(control, "VehicleEditorKey", Properties.Resources.VehicleDatabaseGroupLabel, 1);
+            DisplayToolWindow(control, Constants.VehicleEditorKey, Properties.Resources.VehicleDatabaseGroupLabel, 1);
         }
 
         private void Handle(ConvertSignalMessage message)
@@ -250,7 +250,7 @@ namespace CanGatewaySetup
             SaveHorizontalScrollPosition();
             MainWindowViewModel mainWindowViewModel = IocProvider.Instance.MainViewModel;
 
-            if (mainWindowViewModel.ConversionCount >= 8 && 
+            if (mainWindowViewModel.ConversionCount >= Constants.MaximumSignalConversions && 
                 mainWindowViewModel.Workflow == WorkflowConfiguration.WheelSpeeds && 
                 message.SourceSignalViewModel == null && 
                 message.OutputSignalViewModel == null)
@@ -258,16 +258,16 @@ namespace CanGatewaySetup
                 return;
             }
 
-            bool forceUpdateNumericType = mainWindowViewModel.ConversionCount >= 8 && !message.IsModified;
+            bool conversionLimitReached = mainWindowViewModel.ConversionCount >= Constants.MaximumSignalConversions && !message.IsModified;
             IocProvider.Instance.ConverterViewModel.SetSourceSignals(message.Signal, message.SourceSignalViewModel, message.OutputSignalViewModel, message.Id,
-                message.BitPositions, forceUpdateNumericType, message.IsPadded);
+                message.BitPositions, conversionLimitReached, message.IsPadded);
 
             if (signalConverter == null)
             {
                 signalConverter = new SignalConverter();
             }
 
-            DisplayToolWindow(signalConverter, "SignalConverterKey", Properties.Resources.ConvertSignal, 3);
+            DisplayToolWindow(signalConverter, Constants.SignalConverterKey, Properties.Resources.ConvertSignal, 3);
         }
 
         private void Handle(SetScrollViewerPositionMessage message)
@@ -331,7 +331,7 @@ namespace CanGatewaySetup
                 return;
             }
 
-            int maxMessageSize = IocProvider.Instance.OutboundBusViewModel.CanFdMode == true ? 512 : 64;
+            int maxMessageSize = IocProvider.Instance.OutboundBusViewModel.CanFdMode == true ? Constants.MaximumFdMessageLength : Constants.MaximumStdMessageLength;
 
             Mouse.OverrideCursor = (targetMessage.ConsumedBits + signal.SourceSignal.Length) > maxMessageSize && sourceMessage != targetMessage ? Cursors.No : null;
         }
@@ -365,10 +365,10 @@ namespace CanGatewaySetup
 
             signal.TargetMessageId = targetMessage.SourceMessageId;
             bool sameMessage = targetMessage.Identifier == sourceMessage.Identifier;
-            bool alreadySorted = targetMessage.Signals.Except(Enumerable.Repeat(signal, 1)).Any(s => s.SortOrder != Int32.MaxValue);
+            bool alreadySorted = targetMessage.Signals.Except(Enumerable.Repeat(signal, 1)).Any(s => s.SortOrder != Constants.NotSorted);
             if (!alreadySorted)
             {
-                signal.SortOrder = int.MaxValue;
+                signal.SortOrder = Constants.NotSorted;
             }
             signal.IsPinned = false;
             if (signal.OutputConvertedSignal != null)
@@ -401,7 +401,7 @@ namespace CanGatewaySetup
                     return;
                 }
 
-                if (GetActiveEditors().Any(x => String.Equals(x, "SignalConverterKey")))
+                if (GetActiveEditors().Any(x => String.Equals(x, Constants.SignalConverterKey)))
                 {
                     Messenger.Default.Send(ConvertSignalMessage.Create(signal, targetMessage.SignalPositions));
                 }
@@ -497,9 +497,9 @@ namespace CanGatewaySetup
         {
             base.OnApplyTemplate();
 
-            object templateIndicator = Template.FindName("titleBarPanel", this);
+            object titleBarPanel = Template.FindName("titleBarPanel", this);
 
-            if (!(templateIndicator is WindowChromeTitleBarPanel windowChromeTitleBarPanel))
+            if (!(titleBarPanel is WindowChromeTitleBarPanel windowChromeTitleBarPanel))
             {
                 return;
             }

@@ -232,7 +232,7 @@ namespace CanGatewaySetup.Classes
                     int flags = this.CalculateFlags(signalViewModel.SourceSignal);
                     int serialFlags = (int)DataFormat.Unsigned + (int)ByteOrder.Intel;
                     const int maximum = 32;
-                    const ByteOrder serialByteOrder = ByteOrder.Moto;
+                    const ByteOrder serialByteOrder = ByteOrder.Motorola;
 
                     if (((CanSignal)signalViewModel.SourceSignal).IsEncrypted)
                     {

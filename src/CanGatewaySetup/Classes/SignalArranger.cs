@@ -117,7 +117,7 @@ namespace CanGatewaySetup.Classes
                 arrangeSignal.SignalLayout = signalLayout;
 
                 bool spansMoreBytes = arrangeSignal.SpansBytes.Count > (int)Math.Ceiling((decimal)arrangeSignal.Length / 8);
-                s.IsPadded = spansMoreBytes && byteOrder == ByteOrder.INTEL;
+                s.IsPadded = spansMoreBytes && byteOrder == ByteOrder.Intel;
                 arrangeSignal.BypassSignalLayout = s.BypassSignalLayout & spansMoreBytes;
                 return arrangeSignal;
             }).ToList();
@@ -236,7 +236,7 @@ namespace CanGatewaySetup.Classes
         private void PositionSignalInMessage(ref List<BitWrapper> message, ref ArrangeSignal arrangeSignal, bool isPinned = false)
         {
             bool success;
-            if (arrangeSignal.ByteOrder != ByteOrder.MOTOROLLA)
+            if (arrangeSignal.ByteOrder != ByteOrder.Motorola)
             {
                 (success, message) = this.ArrangeIntel(message, arrangeSignal, isPinned);
             }
@@ -361,7 +361,7 @@ namespace CanGatewaySetup.Classes
         private static (int bits, bool requiresPadding) CalculateBitsRequired(ArrangeSignal arrangeSignal)
         {
             // If it is a Moto signal then we arrange it in its length (DBC layout shows as Bit Position of First Bit -> Length)
-            if (arrangeSignal.ByteOrder == ByteOrder.MOTOROLLA)
+            if (arrangeSignal.ByteOrder == ByteOrder.Motorola)
             {
                 return (arrangeSignal.Length, false);
             }
@@ -373,7 +373,7 @@ namespace CanGatewaySetup.Classes
                 bool isLengthSameAsByteSpan = bytesSpanned != 0 &&
                                               arrangeSignal.Length != 1 &&
                                               !arrangeSignal.BypassSignalLayout &&
-                                              !((arrangeSignal.ByteOrder == ByteOrder.INTEL && arrangeSignal.Length == bytesSpanned * 8) ||
+                                              !((arrangeSignal.ByteOrder == ByteOrder.Intel && arrangeSignal.Length == bytesSpanned * 8) ||
                                               (bytesSpanned == messageBytesRequired && arrangeSignal.Length % 8 == 0));
 
                 return (isLengthSameAsByteSpan ? Math.Max(messageBytesRequired, bytesSpanned) * 8 : arrangeSignal.Length, isLengthSameAsByteSpan);
@@ -520,7 +520,7 @@ namespace CanGatewaySetup.Classes
 
             // Calculate how many bytes this signal would usually require without spanning;
             var requiredLength = (int)Math.Ceiling((decimal)signal.Length / 8);
-            List<BitWrapper> layout = signal.ByteOrder == ByteOrder.INTEL ? message.Where(b => (((signal.Length != 1 && b.IsUnusable))) || b.IsUsed).ToList() : message.Where(b => (requiredLength < bytesSpanned.Count && b.IsUnusable) || b.IsUsed).ToList();
+            List<BitWrapper> layout = signal.ByteOrder == ByteOrder.Intel ? message.Where(b => (((signal.Length != 1 && b.IsUnusable))) || b.IsUsed).ToList() : message.Where(b => (requiredLength < bytesSpanned.Count && b.IsUnusable) || b.IsUsed).ToList();
 
             return (bytesSpanned, layout);
         }

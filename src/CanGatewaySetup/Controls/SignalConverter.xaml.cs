@@ -36,9 +36,9 @@ namespace CanGatewaySetup.Controls
 
         private void OnUnitsSelected(object sender, SelectionChangedEventArgs e) => this.ViewModel.UnitsSelectedCommand.Execute(e);
 
-        private void OnPinnedChecked(object sender, RoutedEventArgs e) => this.ViewModel.PinnedChangedCommand.Execute("pinned");
+        private void OnPinnedChecked(object sender, RoutedEventArgs e) => this.ViewModel.PinnedChangedCommand.Execute(Constants.PinnedStateLocked);
 
-        private void OnPinnedUnchecked(object sender, RoutedEventArgs e) => this.ViewModel.PinnedChangedCommand.Execute("unpinned");
+        private void OnPinnedUnchecked(object sender, RoutedEventArgs e) => this.ViewModel.PinnedChangedCommand.Execute(Constants.PinnedStateUnlocked);
 
         private void OnBitClicked(object sender, MouseButtonEventArgs e) =>
             this.ViewModel.VisualisedBitClickedCommand.Execute(((BitWrapper)((FrameworkElement)sender).DataContext).Id);

@@ -22,22 +22,22 @@ namespace CanGatewaySetup.ViewModels
 
         private int cleanHashcode;
 
-        private string nameBackingField;
-        private uint lengthBackingField;
-        private ByteOrder byteOrderBackingField;
-        private DataFormat valueTypeBackingField;
-        private double factorBackingField;
-        private double offsetBackingField;
-        private double minimumBackingField;
-        private double maximumBackingField;
-        private uint? startBitBackingField;
-        private string unitsBackingField;
-        private bool isPinnableBackingField;
-        private bool isPinnedBackingField;
-        private bool isExpandedBackingField;
-        private bool isPaddedBackingField;
+        private string name;
+        private uint length;
+        private ByteOrder byteOrder;
+        private DataFormat valueType;
+        private double factor;
+        private double offset;
+        private double minimum;
+        private double maximum;
+        private uint? startBit;
+        private string units;
+        private bool isPinnable;
+        private bool isPinned;
+        private bool isExpanded;
+        private bool isPadded;
 
-        private EnumWrapper<DataFormat> selectedValueTypeBackingField;
+        private EnumWrapper<DataFormat> selectedValueType;
 
         // Store the original factor/offset so they can be modified and reverted back if the unit conversion is used
         [JsonProperty]
@@ -45,55 +45,55 @@ namespace CanGatewaySetup.ViewModels
         [JsonProperty]
         private double originalOffset;
 
-        private RelayCommand<string> factorOffsetGotKeyboardFocusBackingField;
-        private RelayCommand<string> startBitGotKeyboardFocusBackingField;
+        private RelayCommand<string> factorOffsetGotKeyboardFocus;
+        private RelayCommand<string> startBitGotKeyboardFocus;
 
         private bool factorOffsetHasKeyboardFocus;
         private bool startBitHasKeyboardFocus;
         private bool disableUnitConversion;
-        private bool startBitChangedWithFocusBackingField;
+        private bool startBitChangedWithFocus;
 
         #endregion
 
         #region Properties
 
         public RelayCommand<string> FactorOffsetGotKeyboardFocus =>
-            factorOffsetGotKeyboardFocusBackingField ??
-            (factorOffsetGotKeyboardFocusBackingField = new RelayCommand<string>(FactorOffsetGotKeyboardFocusExecute));
+            factorOffsetGotKeyboardFocus ??
+            (factorOffsetGotKeyboardFocus = new RelayCommand<string>(FactorOffsetGotKeyboardFocusExecute));
 
         public RelayCommand<string> StartBitGotKeyboardFocus =>
-            startBitGotKeyboardFocusBackingField ??
-            (startBitGotKeyboardFocusBackingField = new RelayCommand<string>(StartBitGotKeyboardFocusExecute));
+            startBitGotKeyboardFocus ??
+            (startBitGotKeyboardFocus = new RelayCommand<string>(StartBitGotKeyboardFocusExecute));
 
         // Base
         public string Name
         {
-            get => nameBackingField;
-            set => Set(nameof(Name), ref nameBackingField, value);
+            get => name;
+            set => Set(nameof(Name), ref name, value);
         }
 
         public uint Length
         {
-            get => lengthBackingField;
-            set => Set(nameof(Length), ref lengthBackingField, value);
+            get => length;
+            set => Set(nameof(Length), ref length, value);
         }
 
         public ByteOrder ByteOrder
         {
-            get => byteOrderBackingField;
-            set => Set(nameof(ByteOrder), ref byteOrderBackingField, value);
+            get => byteOrder;
+            set => Set(nameof(ByteOrder), ref byteOrder, value);
         }
 
         public DataFormat ValueType
         {
-            get => valueTypeBackingField;
-            set => Set(nameof(ValueType), ref valueTypeBackingField, value);
+            get => valueType;
+            set => Set(nameof(ValueType), ref valueType, value);
         }
 
         public bool StartBitChangedWithFocus
         {
-            get => startBitChangedWithFocusBackingField;
-            private set => Set(nameof(StartBitChangedWithFocus), ref startBitChangedWithFocusBackingField, value);
+            get => startBitChangedWithFocus;
+            private set => Set(nameof(StartBitChangedWithFocus), ref startBitChangedWithFocus, value);
         }
 
         public bool DisableUnitConversion
@@ -104,10 +104,10 @@ namespace CanGatewaySetup.ViewModels
 
         public double Factor
         {
-            get => factorBackingField;
+            get => factor;
             set
             {
-                if (!Set(nameof(Factor), ref factorBackingField, value))
+                if (!Set(nameof(Factor), ref factor, value))
                 {
                     return;
                 }
@@ -121,10 +121,10 @@ namespace CanGatewaySetup.ViewModels
 
         public double Offset
         {
-            get => offsetBackingField;
+            get => offset;
             set
             {
-                if (!Set(nameof(Offset), ref offsetBackingField, value))
+                if (!Set(nameof(Offset), ref offset, value))
                 {
                     return;
                 }
@@ -138,29 +138,29 @@ namespace CanGatewaySetup.ViewModels
 
         public double Minimum
         {
-            get => minimumBackingField;
-            set => Set(nameof(Minimum), ref minimumBackingField, value);
+            get => minimum;
+            set => Set(nameof(Minimum), ref minimum, value);
         }
 
         public double Maximum
         {
-            get => maximumBackingField;
-            set => Set(nameof(Maximum), ref maximumBackingField, value);
+            get => maximum;
+            set => Set(nameof(Maximum), ref maximum, value);
         }
 
         public string Units
         {
-            get => unitsBackingField;
-            set => Set(nameof(Units), ref unitsBackingField, value, true);
+            get => units;
+            set => Set(nameof(Units), ref units, value, true);
         }
 
         public uint? StartBit
         {
             set
             {
-                if (IsPinnable && ByteOrder == ByteOrder.BigEndian)
+                if (IsPinnable && ByteOrder == ByteOrder.Motorola)
                 {
-                    var propertyChangeValidationMessage = PropertyChangeValidationMessage.Create(this, startBitBackingField, value);
+                    var propertyChangeValidationMessage = PropertyChangeValidationMessage.Create(this, startBit, value);
                     Messenger.Default.Send(propertyChangeValidationMessage);
                     if (!propertyChangeValidationMessage.IsValid)
                     {
@@ -175,37 +175,34 @@ namespace CanGatewaySetup.ViewModels
 
 
                 StartBitChangedWithFocus = startBitHasKeyboardFocus;
-                if (!Set(nameof(StartBit), ref startBitBackingField, value))
-                {
-                    return;
-                }
+                Set(nameof(StartBit), ref startBit, value);
             }
 
-            get => startBitBackingField;
+            get => startBit;
         }
 
         public bool IsPinnable
         {
-            get => isPinnableBackingField;
-            set => Set(nameof(IsPinnable), ref isPinnableBackingField, value);
+            get => isPinnable;
+            set => Set(nameof(IsPinnable), ref isPinnable, value);
         }
 
         public bool IsPinned
         {
-            get => isPinnedBackingField;
-            set => Set(nameof(IsPinned), ref isPinnedBackingField, value, true);
+            get => isPinned;
+            set => Set(nameof(IsPinned), ref isPinned, value, true);
         }
 
         public bool IsExpanded
         {
-            get => isExpandedBackingField;
-            set => Set(nameof(IsExpanded), ref isExpandedBackingField, value);
+            get => isExpanded;
+            set => Set(nameof(IsExpanded), ref isExpanded, value);
         }
 
         public bool IsPadded
         {
-            get => isPaddedBackingField;
-            set => Set(nameof(IsPadded), ref isPaddedBackingField, value);
+            get => isPadded;
+            set => Set(nameof(IsPadded), ref isPadded, value);
         }
 
         public void FactorOffsetGotKeyboardFocusExecute(string parameter)
@@ -230,11 +227,11 @@ namespace CanGatewaySetup.ViewModels
 
         public EnumWrapper<DataFormat> SelectedValueType
         {
-            get => selectedValueTypeBackingField;
+            get => selectedValueType;
             set
             {
-                Set(nameof(SelectedValueType), ref selectedValueTypeBackingField, value);
-                ValueType = selectedValueTypeBackingField.Value;
+                Set(nameof(SelectedValueType), ref selectedValueType, value);
+                ValueType = selectedValueType.Value;
             }
         }
 
@@ -368,14 +365,14 @@ namespace CanGatewaySetup.ViewModels
             {
                 return true;
             }
-            return string.Equals(nameBackingField, other.nameBackingField) && lengthBackingField == other.lengthBackingField &&
-                             byteOrderBackingField == other.byteOrderBackingField && valueTypeBackingField == other.valueTypeBackingField &&
-                             Maths.Compare(factorBackingField, other.factorBackingField, 1e-11) == ValueIs.Equal &&
-                             Maths.Compare(offsetBackingField, other.offsetBackingField, 1e-11) == ValueIs.Equal &&
-                             Maths.Compare(minimumBackingField, other.minimumBackingField, 1e-11) == ValueIs.Equal &&
-                             Maths.Compare(maximumBackingField, other.maximumBackingField, 1e-11) == ValueIs.Equal &&
-                             startBitBackingField == other.startBitBackingField && unitsBackingField == other.unitsBackingField &&
-                             isPinnableBackingField == other.isPinnableBackingField && isPinnedBackingField == other.isPinnedBackingField;
+            return string.Equals(name, other.name) && length == other.length &&
+                             byteOrder == other.byteOrder && valueType == other.valueType &&
+                             Maths.Compare(factor, other.factor, 1e-11) == ValueIs.Equal &&
+                             Maths.Compare(offset, other.offset, 1e-11) == ValueIs.Equal &&
+                             Maths.Compare(minimum, other.minimum, 1e-11) == ValueIs.Equal &&
+                             Maths.Compare(maximum, other.maximum, 1e-11) == ValueIs.Equal &&
+                             startBit == other.startBit && units == other.units &&
+                             isPinnable == other.isPinnable && isPinned == other.isPinned;
         }
 
         public override bool Equals(object other)
@@ -396,18 +393,18 @@ namespace CanGatewaySetup.ViewModels
         {
             unchecked
             {
-                var hashCode = (nameBackingField != null ? nameBackingField.GetHashCode() : 0);
-                hashCode = (hashCode * 397) ^ (int)lengthBackingField;
-                hashCode = (hashCode * 397) ^ (int)byteOrderBackingField;
-                hashCode = (hashCode * 397) ^ (int)valueTypeBackingField;
-                hashCode = (hashCode * 397) ^ factorBackingField.GetHashCode();
-                hashCode = (hashCode * 397) ^ offsetBackingField.GetHashCode();
-                hashCode = (hashCode * 397) ^ minimumBackingField.GetHashCode();
-                hashCode = (hashCode * 397) ^ maximumBackingField.GetHashCode();
-                hashCode = (hashCode * 397) ^ startBitBackingField.GetHashCode();
-                hashCode = (hashCode * 397) ^ (unitsBackingField != null ? unitsBackingField.GetHashCode() : 0);
-                hashCode = (hashCode * 397) ^ isPinnableBackingField.GetHashCode();
-                hashCode = (hashCode * 397) ^ isPinnedBackingField.GetHashCode();
+                var hashCode = (name != null ? name.GetHashCode() : 0);
+                hashCode = (hashCode * 397) ^ (int)length;
+                hashCode = (hashCode * 397) ^ (int)byteOrder;
+                hashCode = (hashCode * 397) ^ (int)valueType;
+                hashCode = (hashCode * 397) ^ factor.GetHashCode();
+                hashCode = (hashCode * 397) ^ offset.GetHashCode();
+                hashCode = (hashCode * 397) ^ minimum.GetHashCode();
+                hashCode = (hashCode * 397) ^ maximum.GetHashCode();
+                hashCode = (hashCode * 397) ^ startBit.GetHashCode();
+                hashCode = (hashCode * 397) ^ (units != null ? units.GetHashCode() : 0);
+                hashCode = (hashCode * 397) ^ isPinnable.GetHashCode();
+                hashCode = (hashCode * 397) ^ isPinned.GetHashCode();
                 return hashCode;
             }
         }

@@ -92,7 +92,7 @@ namespace CanGatewaySetup.ViewModels
 
         public uint UsedBits
         {
-            get => ContainsEncrypted ? 32 : usedBits;
+            get => ContainsEncrypted ? Constants.WheelSpeedOutboundSignalLength : usedBits;
             set => Set(nameof(UsedBits), ref usedBits, value);
         }
 
@@ -187,8 +187,8 @@ namespace CanGatewaySetup.ViewModels
                 return;
             }
 
-            string validationResult = (textChangedEventArgs.Source as TextBox)?.Text;
-            Messenger.Default.Send(OutputMessageValidationMessage.Create(this, nameof(Name), validationResult));
+            string newText = (textChangedEventArgs.Source as TextBox)?.Text;
+            Messenger.Default.Send(OutputMessageValidationMessage.Create(this, nameof(Name), newText));
         }
 
         #endregion

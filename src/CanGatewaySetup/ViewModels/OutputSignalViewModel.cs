@@ -26,7 +26,7 @@ namespace CanGatewaySetup.ViewModels
         private bool isPadded;
         private bool isPinned;
         private bool bypassSignalLayout;
-        private int sortOrder = int.MaxValue;
+        private int sortOrder = Constants.NotSorted;
         private uint targetMessageId;
         private WheelLocation wheel;
         private bool isSelected;

@@ -108,7 +108,7 @@ namespace CanGatewaySetup.ViewModels
         {
             get
             {
-                return showFactorOffsetExplanationCommandBackingField ?? (showFactorOffsetExplanationCommandBackingField = new RelayCommand<string>(ShowFactorOffsetExplanationExecute));
+                return showFactorOffsetExplanationCommand ?? (showFactorOffsetExplanationCommand = new RelayCommand<string>(ShowFactorOffsetExplanationExecute));
             }
         }
 
@@ -116,11 +116,11 @@ namespace CanGatewaySetup.ViewModels
         {
             get
             {
-                return showFactorOffsetExplanationBackingField;
+                return showFactorOffsetExplanation;
             }
             set
             {
-                Set(ref showFactorOffsetExplanationBackingField, value);
+                Set(ref showFactorOffsetExplanation, value);
             }
         }
 
@@ -247,11 +247,11 @@ namespace CanGatewaySetup.ViewModels
         {
             get
             {
-                return conversionLimitReachedBackingField;
+                return conversionLimitReached;
             }
             set
             {
-                Set(ref conversionLimitReachedBackingField, value);
+                Set(ref conversionLimitReached, value);
             }
         }
 
@@ -265,18 +265,18 @@ namespace CanGatewaySetup.ViewModels
 
         private void ConvertUnits(TextChangedEventArgs e)
         {
-            var baseVm = e.Source as TextBox;
-            if (baseVm == null || this.loading) return;
+            var textBox = e.Source as TextBox;
+            if (textBox == null || this.loading) return;
 
             e.Handled = true;
 
-            if (string.Equals(baseVm.Name, "InboundUnitsTextBox"))
+            if (string.Equals(textBox.Name, Constants.InboundUnitsTextBox))
             {
                 if (!string.Equals(SourceSignalViewModel.Units, pristineSourceSignalViewModel.Units) ||
                     !string.Equals(sourceSignalViewModel.Units, sourceCanSignal.Units))
                     RefreshContextMenus();
             }
-            if (string.Equals(baseVm.Name, "OutboundUnitsTextBox"))
+            if (string.Equals(textBox.Name, Constants.OutboundUnitsTextBox))
             {
                 if (!string.Equals(this.OutputSignalViewModel.Units, pristineOutputSignalViewModel.Units) ||
                     !string.Equals(outputSignalViewModel.Units, sourceCanSignal.Units))
@@ -315,9 +315,9 @@ namespace CanGatewaySetup.ViewModels
 
             if (e.AddedItems.Count < 1 || !(e.AddedItems[0] is UnitAdapter unitItem)) return;
 
-            if (string.Equals(listBox.Name, "InboundUnitsListBox"))
+            if (string.Equals(listBox.Name, Constants.InboundUnitsListBox))
                 this.SourceSignalViewModel.Units = unitItem.Name;
-            if (string.Equals(listBox.Name, "OutboundUnitsListBox"))
+            if (string.Equals(listBox.Name, Constants.OutboundUnitsListBox))
                 this.OutputSignalViewModel.Units = unitItem.Name;
         }
 
@@ -352,9 +352,9 @@ namespace CanGatewaySetup.ViewModels
             }
 
             this.SourceSignalViewModel = inboundSourceSignalViewModel?.Clone() as ConverterSignalViewModel
-                ?? (this.SourceSignalViewModel = ConverterSignalViewModel.Create(this.sourceCanSignal));
+                ?? ConverterSignalViewModel.Create(this.sourceCanSignal);
             this.OutputSignalViewModel = inboundOutputSignalViewModel?.Clone() as ConverterSignalViewModel
-                ?? (this.OutputSignalViewModel = ConverterSignalViewModel.CreatePinnable(this.sourceCanSignal, true));
+                ?? ConverterSignalViewModel.CreatePinnable(this.sourceCanSignal, true);
 
             //Attach PropertyChanged on the output VM so changes to it are handled
             this.OutputSignalViewModel.PropertyChanged += OutputSignalViewModel_PropertyChanged;
@@ -370,12 +370,12 @@ namespace CanGatewaySetup.ViewModels
 
             SetBitPositions(inboundBitPositions);
 
-            PinnedChangedExecute(this.OutputSignalViewModel.IsPinned ? "pinned" : "unpinned");
+            PinnedChangedExecute(this.OutputSignalViewModel.IsPinned ? Constants.PinnedStateLocked : Constants.PinnedStateUnlocked);
 
             ConversionLimitReached = conversionLimitReached;
 
             this.OutputSignalViewModel.IsPadded = isPadded ||
-                (this.OutputSignalViewModel.ByteOrder == ByteOrder.LittleEndian &&
+                (this.OutputSignalViewModel.ByteOrder == ByteOrder.Intel &&
                 inboundBitPositions.Any(b => b.IsUnusable && b.Ids.Contains(this.CurrentId)));
 
             if (!this.OutputSignalViewModel.IsPinned)
@@ -394,7 +394,7 @@ namespace CanGatewaySetup.ViewModels
         public void SetBitPositions(List<BitWrapper> wrappedBits)
         {
             //Set the bits depending on the bus
-            int bitsToUse = IocProvider.Instance.OutboundBusViewModel.CanFdMode == true ? 512 : 64;
+            int bitsToUse = IocProvider.Instance.OutboundBusViewModel.CanFdMode == true ? Constants.MaximumFdMessageLength : Constants.MaximumStdMessageLength;
             BitPositions = new ObservableCollection<BitWrapper>(wrappedBits.Take(bitsToUse).ToList());
             
             RaisePropertyChanged("BitPositions");
@@ -411,7 +411,7 @@ namespace CanGatewaySetup.ViewModels
 
             if (idx == 0)
             {
-                if (this.OutputSignalViewModel.ValueType == DataFormat.Float)
+                if (this.OutputSignalViewModel.ValueType == DataFormat.Single)
                     this.OutputSignalViewModel.Length = 32;
                 if (this.OutputSignalViewModel.ValueType == DataFormat.Double)
                     this.OutputSignalViewModel.Length = 64;
@@ -524,7 +524,7 @@ namespace CanGatewaySetup.ViewModels
 
         private double CalculateMinimum()
         {
-            if (this.OutputSignalViewModel.ValueType == DataFormat.Float)
+            if (this.OutputSignalViewModel.ValueType == DataFormat.Single)
                 return float.MinValue;
             else if (this.OutputSignalViewModel.ValueType == DataFormat.Double)
                 return double.MinValue;
@@ -535,7 +535,7 @@ namespace CanGatewaySetup.ViewModels
 
         private double CalculateMaximum()
         {
-            if (this.OutputSignalViewModel.ValueType == DataFormat.Float)
+            if (this.OutputSignalViewModel.ValueType == DataFormat.Single)
                 return float.MaxValue;
             else if (this.OutputSignalViewModel.ValueType == DataFormat.Double)
                 return double.MaxValue;
@@ -575,7 +575,7 @@ namespace CanGatewaySetup.ViewModels
                 return;
             }
            
-            message.IsValid = (Convert.ToUInt32(message.NewValue) % 8) == (Convert.ToUInt32(message.OldValue) % 8);
+            message.IsValid = (Convert.ToUInt32(message.NewValue) % Constants.BitsInByte) == (Convert.ToUInt32(message.OldValue) % Constants.BitsInByte);
         }
 
         private CanFdFullSignal sourceCanSignal;
@@ -594,7 +594,7 @@ namespace CanGatewaySetup.ViewModels
         private BitmapImage pinnedImage;
 
         private string validationText;
-        private bool conversionLimitReachedBackingField = false;
+        private bool conversionLimitReached = false;
 
         private readonly UnitConverter unitConverter;
         private ObservableCollection<UnitCategoryAdapter> unitsItems;
@@ -605,8 +605,8 @@ namespace CanGatewaySetup.ViewModels
 
         private string state = string.Empty;
 
-        private bool showFactorOffsetExplanationBackingField = false;
-        private RelayCommand<string> showFactorOffsetExplanationCommandBackingField;
+        private bool showFactorOffsetExplanation = false;
+        private RelayCommand<string> showFactorOffsetExplanationCommand;
         private RelayCommand<SelectionChangedEventArgs> unitsSelectedCommand;
         private RelayCommand<TextChangedEventArgs> convertUnitsCommand;
         private RelayCommand<RoutedEventArgs> controlLoadedCommand;

@@ -4,11 +4,6 @@ namespace Melmevo.DataSource
     public enum ByteOrder
     {
         Motorola = 0,
-        Moto = 0,
-        MOTOROLLA = 0,
-        BigEndian = 0,
-        Intel = 1,
-        INTEL = 1,
-        LittleEndian = 1
+        Intel = 1
     }
 }

@@ -13,8 +13,6 @@ namespace Melmevo.DataSource
         PseudoSigned = 2,
         [LocalizableDescription(nameof(DataFormatText.Single), typeof(DataFormatText))]
         Single = 3,
-        [LocalizableDescription(nameof(DataFormatText.Single), typeof(DataFormatText))]
-        Float = 3,
         [LocalizableDescription(nameof(DataFormatText.Double), typeof(DataFormatText))]
         Double = 4,
         [LocalizableDescription(nameof(DataFormatText.Dec), typeof(DataFormatText))]

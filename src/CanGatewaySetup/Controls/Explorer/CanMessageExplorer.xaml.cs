@@ -179,9 +179,9 @@ namespace CanGatewaySetup.Controls.Explorer
             var selectedItem = SelectedItem;
             if (selectedItem is SignalModel sig)
             {
-                var result = MessageData.GetFileModelMatching("Custom");
+                var customFileModel = MessageData.GetFileModelMatching("Custom");
 
-                var foundItem = result?.Children.OfType<MessageModel>().SelectMany(m => m.GetSignalModelsMatching(sig)).FirstOrDefault();
+                var foundItem = customFileModel?.Children.OfType<MessageModel>().SelectMany(m => m.GetSignalModelsMatching(sig)).FirstOrDefault();
                 if (foundItem != null)
                     customSignalSelected = true;
             }
@@ -197,8 +197,8 @@ namespace CanGatewaySetup.Controls.Explorer
         {
             if (signal == null)
                 return;
-            foreach (var messageModel in MessageData.Children.SelectMany(f => f.Children.OfType<MessageModel>()
-                .SelectMany(m => m.GetSignalModelsMatching(signal))).ToList()) messageModel.IsChecked = selectionState;
+            foreach (var signalModel in MessageData.Children.SelectMany(f => f.Children.OfType<MessageModel>()
+                .SelectMany(m => m.GetSignalModelsMatching(signal))).ToList()) signalModel.IsChecked = selectionState;
         }
 
         #endregion
@@ -236,19 +236,19 @@ namespace CanGatewaySetup.Controls.Explorer
             ProcessSelectedItem();
         }
 
-        private void Handle(UpdateSelectionCountsMessage obj)
+        private void Handle(UpdateSelectionCountsMessage message)
         {
             MessageData.SetMessageSelectedCount();
         }
 
         private void Handle(SelectionRequestMessage message)
         {
-            var path = MessageData.GetSignalModelMatching(message.Signal);
-            if (path == null) return;
+            var signalModel = MessageData.GetSignalModelMatching(message.Signal);
+            if (signalModel == null) return;
 
-            path.IsSelected = true;
+            signalModel.IsSelected = true;
 
-            SelectedItem = path;
+            SelectedItem = signalModel;
 
             ExplorerControl.Explorer.BringItemIntoView(SelectedItem);
         }
