@@ -179,7 +179,7 @@ namespace Melmevo.VehicleCanDatabaseControls.ViewModels
         private void LoadDatabaseCommandExecute()
         {
             packageData = CANPackage.Load(DatabaseFilename);
-            VehicleDatabaseVersion = $"{Resources.VehicleDbVersion} {(int)packageData.FileFormatVersion}.{packageData.Version}";
+            VehicleDatabaseVersion = $"{Resources.VehicleDbVersion} {packageData.FileFormatVersion}.{packageData.Version}";
             Manufacturers = new ObservableCollection<Manufacturer>(packageData.Manufacturers.Where(m => m.Models.Any(o => o.Signals.Any(SatisfiesSignalFilter))));
         }
 
