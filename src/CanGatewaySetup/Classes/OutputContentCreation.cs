@@ -87,7 +87,7 @@ namespace CanGatewaySetup.Classes
 
         private (StringBuilder inputIni, StringBuilder outputIni, Collection<CanFdFullSignal> outputSignals) CreateStandardIniContent(List<OutputMessageViewModel> messages)
         {
-            StringBuilder inputInit = new StringBuilder();
+            StringBuilder inputIni = new StringBuilder();
             StringBuilder outputIni = new StringBuilder();
             Collection<CanFdFullSignal> outputSignals = new Collection<CanFdFullSignal>();
             uint channelCounter = 0;
@@ -130,7 +130,7 @@ namespace CanGatewaySetup.Classes
 
                     if (signal.IsModified)
                     {
-                        inputInit.AppendLine(string.Format(CultureInfo.InvariantCulture, "INCHANNEL={0},0x{1},{2},{3},{4},{5},{6}",
+                        inputIni.AppendLine(string.Format(CultureInfo.InvariantCulture, "INCHANNEL={0},0x{1},{2},{3},{4},{5},{6}",
                             channelCounter,
                             sourceIdentifierString,
                             sourceStartBit,
@@ -141,7 +141,7 @@ namespace CanGatewaySetup.Classes
                     }
                     else
                     {
-                        inputInit.AppendLine($"SIG={channelCounter},0x{sourceIdentifierString},{sourceStartBit},{signal.SourceSignal.Length}");
+                        inputIni.AppendLine($"SIG={channelCounter},0x{sourceIdentifierString},{sourceStartBit},{signal.SourceSignal.Length}");
                     }
 
                     string outputIdentifierString = this.FormatIdentifier(message.Identifier, message.Extended);
@@ -185,8 +185,8 @@ namespace CanGatewaySetup.Classes
                         output.Units = converted.Units;
                         output.Scale = converted.Factor;
                         output.Offset = converted.Offset;
-                        output.Maximum = (double)converted.Maximum;
-                        output.Minimum = (double)converted.Minimum;
+                        output.Maximum = converted.Maximum;
+                        output.Minimum = converted.Minimum;
                     }
                     else
                     {
@@ -210,13 +210,13 @@ namespace CanGatewaySetup.Classes
                 }
             }
 
-            return (inputInit, outputIni, outputSignals);
+            return (inputIni, outputIni, outputSignals);
         }
 
         private uint CalculateMessageDlc(OutputMessageViewModel message)
         {
             uint[] values = { 0, 1, 2, 3, 4, 5, 6, 7, 8, 12, 16, 20, 24, 32, 48, 64 };
-            decimal bytesConsumed = Math.Ceiling((decimal)message.ConsumedBits / 8);
+            decimal bytesConsumed = Math.Ceiling((decimal)message.ConsumedBits / Constants.BitsInByte);
 
             return values.FirstOrDefault(d => d >= bytesConsumed);
         }
@@ -248,7 +248,7 @@ namespace CanGatewaySetup.Classes
 
         private (StringBuilder inputIni, StringBuilder outputIni, StringBuilder serialIni, Collection<CanFdFullSignal> outputSignals) CreateWheelSpeedIniContent(List<OutputMessageViewModel> messages)
         {
-            StringBuilder inputInit = new StringBuilder();
+            StringBuilder inputIni = new StringBuilder();
             StringBuilder outputIni = new StringBuilder();
             StringBuilder serialIni = new StringBuilder();
             Collection<CanFdFullSignal> outputSignals = new Collection<CanFdFullSignal>();
@@ -265,7 +265,7 @@ namespace CanGatewaySetup.Classes
             {
                 foreach (var signal in message.Signals)
                 {
-                    if (counter >= 8)
+                    if (counter >= Constants.MaximumVehicleDbChannels)
                         continue;
 
                     double sourceScalar = signal.SourceSignal.Scale;
@@ -274,16 +274,16 @@ namespace CanGatewaySetup.Classes
                     int outputOffset = 0;
                     int sourceFlags = this.CalculateFlags(signal.SourceSignal);
                     int outputFlags = 1;
-                    uint outputStartBit = signal.SourceSignal.StartBit;
+                    uint sourceStartBit = signal.SourceSignal.StartBit;
                     ByteOrder outputByteOrder = ByteOrder.Motorola;
                     if (!signal.SourceSignal.IsEncrypted)
                     {
                         string sourceIdentifierString = this.FormatIdentifier(signal.SourceSignal.Identifier, signal.SourceSignal.IsExtended);
 
-                        inputInit.AppendLine(string.Format(CultureInfo.InvariantCulture, "INCHANNEL={0},0x{1},{2},{3},{4},{5},{6}",
+                        inputIni.AppendLine(string.Format(CultureInfo.InvariantCulture, "INCHANNEL={0},0x{1},{2},{3},{4},{5},{6}",
                             counter,
                             sourceIdentifierString,
-                            outputStartBit,
+                            sourceStartBit,
                             signal.SourceSignal.Length,
                             sourceScalar,
                             sourceOffset,
@@ -291,7 +291,7 @@ namespace CanGatewaySetup.Classes
                     }
                     else
                     {
-                        inputInit.AppendLine(string.Format(CultureInfo.InvariantCulture, "ENCCHANNEL={0},{1},{2},{3}",
+                        inputIni.AppendLine(string.Format(CultureInfo.InvariantCulture, "ENCCHANNEL={0},{1},{2},{3}",
                             counter,
                             string.Join(string.Empty, signal.SourceSignal.EncryptedData.Select(x => x.ToString("X2"))),
                             sourceScalar,
@@ -302,7 +302,7 @@ namespace CanGatewaySetup.Classes
 
                     string outputIdentifierString = "0x" + this.FormatIdentifier(message.Identifier, message.Extended);
                     uint halfWordCount = 0;
-                    uint outputSignalSize = 32;
+                    uint outputSignalSize = Constants.WheelSpeedOutboundSignalLength;
 
                     outputIni.AppendLine(string.Format(CultureInfo.InvariantCulture, "CHANNELOUT={0},{1},{2},{3},{4},{5},{6}",
                             counter,
@@ -323,7 +323,7 @@ namespace CanGatewaySetup.Classes
                     output.Identifier = Convert.ToUInt32(outputIdentifierString, 16);
                     output.OriginalStartBit = 24u;
                     output.StartBit = 24u;
-                    output.DataLengthCode = 8u;
+                    output.DataLengthCode = Constants.DefaultDataLengthCode;
                     output.Name = signal.SourceSignal.Name;
                     output.Length = outputSignalSize;
                     output.Offset = sourceOffset;
@@ -342,7 +342,7 @@ namespace CanGatewaySetup.Classes
             serialIni.Length--;
             serialIni.AppendLine();
 
-            return (inputInit, outputIni, serialIni, outputSignals);
+            return (inputIni, outputIni, serialIni, outputSignals);
         }
 
         private string FormatIdentifier(uint identifier, bool isExtended)

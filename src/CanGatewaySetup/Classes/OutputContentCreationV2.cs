@@ -92,7 +92,7 @@ namespace CanGatewaySetup.Classes
             StringBuilder outInboundStringBuilder = new StringBuilder();
             StringBuilder outOutboundStringBuilder = new StringBuilder();
             Collection<CanFdFullSignal> canFdSignals = new Collection<CanFdFullSignal>();
-            int splitBitsIndex = 0;
+            int channelIndex = 0;
             int index = 0;
             var unitConverter = new UnitConverter();
             var arranger = new SignalArranger(MessageSize.CanFd);
@@ -110,7 +110,7 @@ namespace CanGatewaySetup.Classes
                         continue;
                     }
 
-                    string inboundCanId = this.FormatIdentifier(signalViewModel.SourceSignal.Identifier, ((CanSignal)signalViewModel.SourceSignal).IsExtended);
+                    string inboundCanId = this.FormatIdentifier(signalViewModel.SourceSignal.Identifier, signalViewModel.SourceSignal.IsExtended);
                     string outboundCanId = this.FormatIdentifier(messageViewModel.Identifier, messageViewModel.Extended);
                     if (signalViewModel.IsModified)
                     {
@@ -118,10 +118,10 @@ namespace CanGatewaySetup.Classes
                             signalViewModel.OutputConvertedSignal);
                         List<BitWrapper> inbound = arranger.PlaceSignal(signalViewModel.SourceConvertedSignal);
                         StartBits inboundStartBit = startBitService.DetermineSignalStartBit(inbound, signalViewModel.SourceConvertedSignal);
-                        this.GenerateInChannel(ref inboundStringBuilder, splitBitsIndex, inboundCanId, signalViewModel.SourceConvertedSignal, inboundStartBit.IniConversion, conversion);
+                        this.GenerateInChannel(ref inboundStringBuilder, channelIndex, inboundCanId, signalViewModel.SourceConvertedSignal, inboundStartBit.IniConversion, conversion);
 
                         StartBits outboundStartBit = startBitService.DetermineSignalStartBit(messageViewModel, signalViewModel.OutputConvertedSignal);
-                        this.GenerateOutChannel(ref outboundStringBuilder, splitBitsIndex++, outboundCanId, signalViewModel.OutputConvertedSignal, outboundStartBit.IniConversion, conversion);
+                        this.GenerateOutChannel(ref outboundStringBuilder, channelIndex++, outboundCanId, signalViewModel.OutputConvertedSignal, outboundStartBit.IniConversion, conversion);
 
                         this.SetCanSignal(ref canFdSignal, messageViewModel, signalViewModel.OutputConvertedSignal, messageDlc, outboundStartBit.Dbc);
                     }
@@ -131,7 +131,7 @@ namespace CanGatewaySetup.Classes
                         
                         StartBits inboundStartBit = startBitService.DetermineSignalStartBit(bitWrappers, signalViewModel.SourceSignal);
 
-                        int length = arrangedSignal.ByteOrder == ByteOrder.Intel ? arrangedSignal.SignalLayout.Count : (int)arrangedSignal.Length;
+                        int length = arrangedSignal.ByteOrder == ByteOrder.Intel ? arrangedSignal.SignalLayout.Count : arrangedSignal.Length;
                         outInboundStringBuilder.AppendLine($"SIG={index},{inboundCanId},{inboundStartBit.IniStandard},{length}");
 
                         StartBits outboundStartBit = signalViewModel.OutputConvertedSignal != null
@@ -143,9 +143,9 @@ namespace CanGatewaySetup.Classes
                         this.SetCanSignal(ref canFdSignal, messageViewModel, signalViewModel.SourceSignal, messageDlc, outboundStartBit.Dbc);
 
                         if (signalViewModel.OutputConvertedSignal != null &&
-                            !string.Equals(((CanSignal)signalViewModel.SourceSignal).Name, signalViewModel.OutputConvertedSignal.Name))
+                            !string.Equals(signalViewModel.SourceSignal.Name, signalViewModel.OutputConvertedSignal.Name))
                         {
-                            ((CanSignal)canFdSignal).Name = signalViewModel.OutputConvertedSignal.Name;
+                            canFdSignal.Name = signalViewModel.OutputConvertedSignal.Name;
                         }
                     }
 
@@ -176,7 +176,7 @@ namespace CanGatewaySetup.Classes
 
             // Work out the number of bytes actually used
             decimal bytesConsumed = Math.Ceiling(message.ConsumedBits / 8M);
-            return Math.Max(lookup.FirstOrDefault(d => d >= bytesConsumed), 8);
+            return Math.Max(lookup.FirstOrDefault(d => d >= bytesConsumed), Constants.DefaultDataLengthCode);
         }
 
         private static string FormatFlags(int value) => $"0x{value:X2}";
@@ -220,21 +220,20 @@ namespace CanGatewaySetup.Classes
             {
                 foreach (var signalViewModel in message.Signals)
                 {
-                    if (wheelIndex >= 8)
+                    if (wheelIndex >= Constants.MaximumVehicleDbChannels)
                     {
                         continue;
                     }
 
                     double factor = this.ScaleSignalUnit(signalViewModel.SourceSignal);
                     double serialFactor = 1;
-                    double offset = ((CanSignal)signalViewModel.SourceSignal).Offset;
-                    int minimum = 0;
+                    double offset = signalViewModel.SourceSignal.Offset;
+                    int outputOffset = 0;
                     int flags = this.CalculateFlags(signalViewModel.SourceSignal);
-                    int serialFlags = (int)DataFormat.Unsigned + (int)ByteOrder.Intel;
-                    const int maximum = 32;
+                    int serialFlags = 1;
                     const ByteOrder serialByteOrder = ByteOrder.Motorola;
 
-                    if (((CanSignal)signalViewModel.SourceSignal).IsEncrypted)
+                    if (signalViewModel.SourceSignal.IsEncrypted)
                     {
                         this.GenerateEncChannel(ref outInboundStringBuilder, wheelIndex, string.Join(string.Empty, signalViewModel.SourceSignal.EncryptedData.Select(x => $"{x:X2}")), factor, offset);
                     }
@@ -242,40 +241,40 @@ namespace CanGatewaySetup.Classes
                     {
                         List<BitWrapper> inboundBitWrappers = arranger.PlaceSignal(signalViewModel.SourceSignal, signalViewModel.IsModified);
                         StartBits inboundStartBit = startBitService.DetermineSignalStartBit(inboundBitWrappers, signalViewModel.SourceSignal);
-                        string id = this.FormatIdentifier(signalViewModel.SourceSignal.Identifier, ((CanSignal)signalViewModel.SourceSignal).IsExtended);
+                        string id = this.FormatIdentifier(signalViewModel.SourceSignal.Identifier, signalViewModel.SourceSignal.IsExtended);
 
                         outInboundStringBuilder.AppendLine(CultureInfo.InvariantCulture, $"INCHANNEL={wheelIndex},{id},{inboundStartBit.IniConversion},{signalViewModel.SourceSignal.Length},{factor},{offset},{FormatFlags(flags)}");
                     }
 
-                    serialOutboundStringBuilder.Append($"{wheelIndex},{serialFactor},{minimum},");
+                    serialOutboundStringBuilder.Append($"{wheelIndex},{serialFactor},{outputOffset},");
 
                     // Need to publish on the outbound bus
                     var serialMessageId = this.FormatIdentifier(message.Identifier, message.Extended);
                     var serialStart = 24;
-                    outboundStringBuilder.AppendLine($"CHANNELOUT={wheelIndex},{serialMessageId},{serialStart},{32},{serialFactor},{minimum},{FormatFlags(serialFlags)}");
+                    outboundStringBuilder.AppendLine($"CHANNELOUT={wheelIndex},{serialMessageId},{serialStart},{Constants.WheelSpeedOutboundSignalLength},{serialFactor},{outputOffset},{FormatFlags(serialFlags)}");
                     wheelIndex++;
 
-                    var newDbc = signalViewModel.SourceSignal.Clone() as CanFdFullSignal;
-                    if (newDbc != null)
+                    var canFdSignal = signalViewModel.SourceSignal.Clone() as CanFdFullSignal;
+                    if (canFdSignal != null)
                     {
-                        newDbc.Group = this.WheelDbcName(message.Wheel);
-                        newDbc.Identifier = Convert.ToUInt32(serialMessageId, 16);
-                        newDbc.OriginalStartBit = 7;
-                        newDbc.StartBit = 7;
-                        newDbc.DataLengthCode = 8;
-                        newDbc.Name = ((CanSignal)signalViewModel.SourceSignal).Name;
-                        newDbc.Length = maximum;
-                        newDbc.Offset = offset;
-                        newDbc.Scale = 1;
+                        canFdSignal.Group = this.WheelDbcName(message.Wheel);
+                        canFdSignal.Identifier = Convert.ToUInt32(serialMessageId, 16);
+                        canFdSignal.OriginalStartBit = 7;
+                        canFdSignal.StartBit = 7;
+                        canFdSignal.DataLengthCode = Constants.DefaultDataLengthCode;
+                        canFdSignal.Name = signalViewModel.SourceSignal.Name;
+                        canFdSignal.Length = Constants.WheelSpeedOutboundSignalLength;
+                        canFdSignal.Offset = offset;
+                        canFdSignal.Scale = 1;
 
                         if (Maths.Compare(serialFactor, 1) != ValueIs.Equal)
                         {
-                            newDbc.Units = "km/h";
+                            canFdSignal.Units = "km/h";
                         }
 
-                        newDbc.ByteOrder = serialByteOrder;
-                        newDbc.DataFormat = DataFormat.Single;
-                        canFdSignals.Add(newDbc);
+                        canFdSignal.ByteOrder = serialByteOrder;
+                        canFdSignal.DataFormat = DataFormat.Single;
+                        canFdSignals.Add(canFdSignal);
                     }
                 }
             }
@@ -290,7 +289,7 @@ namespace CanGatewaySetup.Classes
         {
             if (!isExtended)
             {
-                return $"{"0x" + $"{identifier:X3}"}";
+                return $"0x{identifier:X3}";
             }
 
             uint extendedIdValue = identifier;
@@ -299,13 +298,13 @@ namespace CanGatewaySetup.Classes
                 extendedIdValue += 0x80000000;
             }
 
-            return $"{"0x" + $"{extendedIdValue:X8}"}";
+            return $"0x{extendedIdValue:X8}";
         }
 
         private string WheelDbcName(WheelLocation wheel)
         {
             string wheelAbbreviation = new[] { string.Empty, "FL", "FR", "RL", "RR" }[(int)wheel];
-            return $"{"Wheel_Speed_" + wheelAbbreviation}";
+            return $"{Constants.WheelSpeedGroupName}_{wheelAbbreviation}";
         }
 
         private string TranslateRateValue(string value) => this.DataRate.TryGetValue(value, out string output) ? output : string.Empty;

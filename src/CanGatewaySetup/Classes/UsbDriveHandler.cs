@@ -15,9 +15,9 @@ namespace CanGatewaySetup.Classes
             foreach (ManagementObject disk in disks.Get())
             {
                 // associate physical disks with partitions
-                var partition = new ManagementObjectSearcher(string.Format("associators of {{Win32_DiskDrive.DeviceID='{0}'}} where AssocClass = Win32_DiskDriveToDiskPartition", disk["DeviceID"]));
+                var partitions = new ManagementObjectSearcher(string.Format("associators of {{Win32_DiskDrive.DeviceID='{0}'}} where AssocClass = Win32_DiskDriveToDiskPartition", disk["DeviceID"]));
 
-                var partitionObject = partition.First();
+                var partitionObject = partitions.First();
 
                 if (partitionObject is not null)
                 {

@@ -43,21 +43,21 @@ public class ConfigurationSerialization
         JsonTextWriter writer = new JsonTextWriter(sw);
         writer.AutoCompleteOnClose = true;
         writer.CloseOutput = true;
-        writer.WriteRaw($"{{\"MainViewModel\": ");
+        writer.WriteRaw("{\"MainViewModel\": ");
         writer.WriteRaw(JsonConvert.SerializeObject(IocProvider.Instance.MainViewModel));
-        writer.WriteRaw($",");
+        writer.WriteRaw(",");
         
-        writer.WriteRaw($"\"InboundBusViewModel\": ");
+        writer.WriteRaw("\"InboundBusViewModel\": ");
         writer.WriteRaw(JsonConvert.SerializeObject(IocProvider.Instance.InboundBusViewModel));
-        writer.WriteRaw($",");
+        writer.WriteRaw(",");
         
-        writer.WriteRaw($"\"OutboundBusViewModel\": ");
+        writer.WriteRaw("\"OutboundBusViewModel\": ");
         writer.WriteRaw(JsonConvert.SerializeObject(IocProvider.Instance.OutboundBusViewModel));
-        writer.WriteRaw($"}}");
+        writer.WriteRaw("}");
         
         writer.Close();
 
-        string tempFile = Path.Combine(Path.GetTempPath(), $"{Path.GetRandomFileName()}");
+        string tempFile = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
         ZipFile.CreateFromDirectory(info.FullName, tempFile);
         File.Move(tempFile, filename, true);
         Directory.Delete(rawDirectory, true);
@@ -104,18 +104,18 @@ public class ConfigurationSerialization
         var fileModels = new System.Collections.Generic.List<FileModel>();
         foreach (JToken fileModelToken in children)
         {
-            JToken computerModelTokenChildren = fileModelToken["Children"];
-            if (computerModelTokenChildren is not null)
+            JToken messageTokens = fileModelToken["Children"];
+            if (messageTokens is not null)
             {
                 var messageModels = new System.Collections.Generic.List<MessageModel>();
-                foreach (JToken folderModelTokenChildren in computerModelTokenChildren)
+                foreach (JToken messageToken in messageTokens)
                 {
-                    JToken folderModelTokenChildrenChildren = folderModelTokenChildren["Children"];
-                    if (folderModelTokenChildrenChildren is null)
+                    JToken signalTokens = messageToken["Children"];
+                    if (signalTokens is null)
                     {
                         continue;
                     }
-                    var signalModels = (from signal in folderModelTokenChildrenChildren select signal.ToObject<SignalModel>()).ToList();
+                    var signalModels = (from signal in signalTokens select signal.ToObject<SignalModel>()).ToList();
                     foreach (SignalModel signalModel in signalModels)
                     {
                         if (!(signalModel is null))
@@ -126,7 +126,7 @@ public class ConfigurationSerialization
                         }
                     }
 
-                    var messageModel = folderModelTokenChildren.ToObject<MessageModel>();
+                    var messageModel = messageToken.ToObject<MessageModel>();
                     if (messageModel is not null)
                     {
                         messageModel.Children = new System.Collections.ObjectModel.ObservableCollection<TreeNodeModel>(signalModels);
@@ -174,7 +174,5 @@ public class ConfigurationSerialization
         }
 
         IocProvider.Instance.SetModels(mainWindowViewModel, inboundBusCanFd, outboundBusCanFd);
-
-        mainWindowViewModel = null;
     }
 }
