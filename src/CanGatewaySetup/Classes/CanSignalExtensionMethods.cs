@@ -327,7 +327,7 @@ namespace CanGatewaySetup.Classes
                         messageSignal.Units, null);
                     canFdSignal.MultiplexerIndicator = messageSignal.MultiplexorType == MultiplexorType.Multiplexor ? "M"
                         : messageSignal.MultiplexorType == MultiplexorType.MultiplexedSignal ? $"m{messageSignal.Multiplexor}" : " ";
-                    canFdSignal.MultiplexerSwitchValue = (uint)(messageSignal.Multiplexor ?? 0);
+                    canFdSignal.MultiplexerSwitchValue = messageSignal.Multiplexor ?? 0;
                     messageSignals.Add(canFdSignal);
                 }
                 var messageLine = CanFdMessage.Create(message.Identifier, message.IsExtended, message.Group, messageSignals.ToArray());
@@ -347,7 +347,7 @@ namespace CanGatewaySetup.Classes
             var size = signal.SignalSize;
             while (--size > 0)
             {
-                if (msb % 8 == 0)
+                if (msb % Constants.BitsInByte == 0)
                 {
                     msb += 16;
                 }
@@ -367,7 +367,7 @@ namespace CanGatewaySetup.Classes
             while (--length > 0)
             {
                 startBit++;
-                if (startBit % 8 == 0)
+                if (startBit % Constants.BitsInByte == 0)
                 {
                     startBit -= 16;
                 }

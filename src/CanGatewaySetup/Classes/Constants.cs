@@ -38,18 +38,18 @@ namespace CanGatewaySetup.Classes
         /// The default data length code (DLC) for CAN FD messages.
         /// </summary>
         /// <remarks>From "CAN with Flexible Data-Rate Specification - Version 1.0, 17 April 2012".</remarks>
-        public const int DefaultDataLengthCode = MaximumStdMessageLength / 8;
+        public const int DefaultDataLengthCode = MaximumStdMessageLength / BitsInByte;
 
         /// <summary>
         /// The maximum length of a standard CAN message (in Bits).
         /// </summary>
-        public const int MaximumStdMessageLength = 8 * Constants.BitsInByte;
+        public const int MaximumStdMessageLength = 8 * BitsInByte;
 
         /// <summary>
         /// The maximum length of a CAN FD message (in Bits).
         /// </summary>
         /// <remarks>From "CAN with Flexible Data-Rate Specification - Version 1.0, 17 April 2012".</remarks>
-        public const int MaximumFdMessageLength = 64 * Constants.BitsInByte;
+        public const int MaximumFdMessageLength = 64 * BitsInByte;
 
         /// <summary>
         /// A value used to check if items are sorted in linq.

@@ -28,7 +28,7 @@ namespace CanGatewaySetup.Classes
             List<BitWrapper> message = new List<BitWrapper>();
             int canBusPosition = 0;
             //We start at 7 and work down to 0
-            for (int i = 0; i <= inboundMessageSize - 8; i += 8)
+            for (int i = 0; i <= inboundMessageSize - Constants.BitsInByte; i += Constants.BitsInByte)
             {
                 for (int j = 7; j >= 0; j--)
                 {
@@ -47,7 +47,7 @@ namespace CanGatewaySetup.Classes
         [Obsolete]
         public int MotorolaToCanBusPosition(int motorolaStartBit, int signalLength)
         {
-            List<BitWrapper> bits = this.CreateMessage(512);
+            List<BitWrapper> bits = this.CreateMessage(Constants.MaximumFdMessageLength);
             int index = bits.FindIndex(b => b.MotorolaPosition == motorolaStartBit);
             return bits[index].CanBusPosition;
         }
@@ -69,7 +69,7 @@ namespace CanGatewaySetup.Classes
         }
 
         /// <summary>
-        /// This function is used to place a CAN FD signal which is specified during "BypassSignalsLayout"
+        /// This function is used to place a CAN FD signal which is specified during "BypassSignalLayout"
         /// </summary>
         public (List<BitWrapper> bits, ArrangeSignal arrangeSignal) PlaceSignal(CanFdFullSignal canFdFullSignal)
         {
@@ -90,8 +90,8 @@ namespace CanGatewaySetup.Classes
         /// <param name="arrangeSignal">The signal to arrange</param>
         private List<BitWrapper> PlaceSignal(ArrangeSignal arrangeSignal)
         {
-            List<ArrangeSignal> singal = new List<ArrangeSignal>() { arrangeSignal };
-            var (message, _, _) = ArrangeSignals(singal, 256);
+            List<ArrangeSignal> signals = new List<ArrangeSignal>() { arrangeSignal };
+            var (message, _, _) = ArrangeSignals(signals, 256);
             return message.FirstOrDefault().Item2 ?? this.CreateMessage();
         }
 
@@ -116,7 +116,7 @@ namespace CanGatewaySetup.Classes
                 arrangeSignal.SpansBytes = bytesSpanned;
                 arrangeSignal.SignalLayout = signalLayout;
 
-                bool spansMoreBytes = arrangeSignal.SpansBytes.Count > (int)Math.Ceiling((decimal)arrangeSignal.Length / 8);
+                bool spansMoreBytes = arrangeSignal.SpansBytes.Count > (int)Math.Ceiling((decimal)arrangeSignal.Length / Constants.BitsInByte);
                 s.IsPadded = spansMoreBytes && byteOrder == ByteOrder.Intel;
                 arrangeSignal.BypassSignalLayout = s.BypassSignalLayout & spansMoreBytes;
                 return arrangeSignal;
@@ -130,64 +130,62 @@ namespace CanGatewaySetup.Classes
         /// </summary>
         private (List<(uint, List<BitWrapper>)> message, List<long> canCollisions, List<ArrangeSignal> outputOverFlowingBits) ArrangeSignals(List<ArrangeSignal> signalsToArrange, uint messageId)
         {
-            bool recursion = false;
-            List<ArrangeSignal> previousSignalModifiedList = new List<ArrangeSignal>();
+            bool noProgress = false;
+            List<ArrangeSignal> previousUnplacedSignals = new List<ArrangeSignal>();
 
             List<(uint, List<BitWrapper>)> message = new List<(uint, List<BitWrapper>)>();
             List<long> canCollisions = new List<long>();
-            List<ArrangeSignal> modifiedSignalsToArrange;
+            List<ArrangeSignal> unplacedSignals;
             do
             {
                 MessageSize inboundMessageSize = IocProvider.Instance.InboundBusViewModel.CanFdMode == true ? MessageSize.CanFd : MessageSize.Can;
-                var (message1, canCollisions1) = this.ArrangeSignals(ref signalsToArrange, inboundMessageSize);
-                canCollisions.AddRange(canCollisions1);
+                var (arrangedBits, newCollisions) = this.ArrangeSignals(ref signalsToArrange, inboundMessageSize);
+                canCollisions.AddRange(newCollisions);
 
-                if (message1 != null)
+                if (arrangedBits != null)
                 {
-                    if (!message1.All(r => string.IsNullOrEmpty(r.Name)))
+                    if (!arrangedBits.All(r => string.IsNullOrEmpty(r.Name)))
                     {
-                        message.Add((messageId, message1)); //If all the message is empty then we shouldn't add it.
+                        message.Add((messageId, arrangedBits)); //If all the message is empty then we shouldn't add it.
                     }
                 }
 
-                modifiedSignalsToArrange = signalsToArrange.Where(s => s.Success == false).ToList();
+                unplacedSignals = signalsToArrange.Where(s => s.Success == false).ToList();
 
-                if (modifiedSignalsToArrange.Any())
+                if (unplacedSignals.Any())
                 {
-                    if (!previousSignalModifiedList.Any())
+                    if (!previousUnplacedSignals.Any())
                     {
-                        previousSignalModifiedList = modifiedSignalsToArrange;
+                        previousUnplacedSignals = unplacedSignals;
                     }
                     else
                     {
-                        recursion = !previousSignalModifiedList.Except(modifiedSignalsToArrange).Any();
+                        noProgress = !previousUnplacedSignals.Except(unplacedSignals).Any();
 
-                        if (recursion)
+                        if (noProgress)
                         {
                             //Try again with a null start bit.
-                            if (modifiedSignalsToArrange.All(s => s.Start.HasValue))
+                            if (unplacedSignals.All(s => s.Start.HasValue))
                             {
-                                for (int i = 0; i < modifiedSignalsToArrange.Count; i++)
+                                for (int i = 0; i < unplacedSignals.Count; i++)
                                 {
-                                    ArrangeSignal nextSignalToArrange = modifiedSignalsToArrange[i];
-                                    nextSignalToArrange.Start = null;
-                                    modifiedSignalsToArrange[i] = nextSignalToArrange;
+                                    unplacedSignals[i].Start = null;
                                 }
 
-                                recursion = false;
+                                noProgress = false;
                             }
                         }
                         else
                         {
-                            previousSignalModifiedList = modifiedSignalsToArrange;
+                            previousUnplacedSignals = unplacedSignals;
                         }
                     }
                 }
-                signalsToArrange = modifiedSignalsToArrange;
+                signalsToArrange = unplacedSignals;
             }
-            while (signalsToArrange.Any() && !recursion);
+            while (signalsToArrange.Any() && !noProgress);
 
-            return (message, canCollisions, modifiedSignalsToArrange);
+            return (message, canCollisions, unplacedSignals);
         }
 
         /// <summary>
@@ -256,7 +254,6 @@ namespace CanGatewaySetup.Classes
         /// <param name="isPinned">Is this signal a pinned start bit?</param>
         private (bool success, List<BitWrapper> message) ArrangeMotorola(List<BitWrapper> positionedSignals, ArrangeSignal arrangeSignal, bool isPinned = false)
         {
-            List<BitWrapper> message = positionedSignals;
             bool foundGap = false;
             int motorolaStartBitPosition = arrangeSignal.Start.GetValueOrDefault();
             //If start as not null use that value
@@ -265,8 +262,8 @@ namespace CanGatewaySetup.Classes
                 //Adjust the start bit to be relevant to its canbus position
                 //E.g 11 would be the canbus position of the SG [3/11] for length 8
                 BitWrapper startBit = positionedSignals.FirstOrDefault(b => b.MotorolaPosition == motorolaStartBitPosition);
-                int indexOf = message.IndexOf(startBit);
-                motorolaStartBitPosition = indexOf - (arrangeSignal.Length - 1);
+                int startBitIndex = positionedSignals.IndexOf(startBit);
+                motorolaStartBitPosition = startBitIndex - (arrangeSignal.Length - 1);
 
                 //Is this position valid?
                 if (motorolaStartBitPosition > -1)
@@ -368,15 +365,15 @@ namespace CanGatewaySetup.Classes
             else
             {
                 // If the calculated length for Intel fits into bytes IE. 16 length = 16 bits. If it does not then we have to consider if we have exceeded. (35 length = 40 bits!)
-                var messageBytesRequired = (int)Math.Ceiling((decimal)arrangeSignal.Length / 8);
+                var messageBytesRequired = (int)Math.Ceiling((decimal)arrangeSignal.Length / Constants.BitsInByte);
                 var bytesSpanned = arrangeSignal.SpansBytes.Count;
-                bool isLengthSameAsByteSpan = bytesSpanned != 0 &&
-                                              arrangeSignal.Length != 1 &&
-                                              !arrangeSignal.BypassSignalLayout &&
-                                              !((arrangeSignal.ByteOrder == ByteOrder.Intel && arrangeSignal.Length == bytesSpanned * 8) ||
-                                              (bytesSpanned == messageBytesRequired && arrangeSignal.Length % 8 == 0));
+                bool requiresPadding = bytesSpanned != 0 &&
+                                       arrangeSignal.Length != 1 &&
+                                       !arrangeSignal.BypassSignalLayout &&
+                                       !((arrangeSignal.ByteOrder == ByteOrder.Intel && arrangeSignal.Length == bytesSpanned * Constants.BitsInByte) ||
+                                       (bytesSpanned == messageBytesRequired && arrangeSignal.Length % Constants.BitsInByte == 0));
 
-                return (isLengthSameAsByteSpan ? Math.Max(messageBytesRequired, bytesSpanned) * 8 : arrangeSignal.Length, isLengthSameAsByteSpan);
+                return (requiresPadding ? Math.Max(messageBytesRequired, bytesSpanned) * Constants.BitsInByte : arrangeSignal.Length, requiresPadding);
             }
         }
 
@@ -462,8 +459,8 @@ namespace CanGatewaySetup.Classes
                     for (int j = 0; j < length; j++)
                     {
                         var bit = message[position + j];
-                        var bitId = positionedSignals.IndexOf(bit);
-                        var signalBit = positionedSignals[bitId];
+                        var bitIndex = positionedSignals.IndexOf(bit);
+                        var signalBit = positionedSignals[bitIndex];
                         SetBitUser(ref signalBit, arrangeSignal.Name, arrangeSignal.Id, isPinned);
 
                         if (bypassSignalLayout)
@@ -471,7 +468,7 @@ namespace CanGatewaySetup.Classes
                             signalBit.IsUnusable = signalLayout[j].IsUnusable && !signalLayout[j].IsUsed;
                         }
 
-                        positionedSignals[bitId] = signalBit;
+                        positionedSignals[bitIndex] = signalBit;
                     }
                 }
             }
@@ -503,24 +500,24 @@ namespace CanGatewaySetup.Classes
         /// <param name="canFdFullSignal">The signal to inspect</param>
         private (List<int> bytesSpanned, List<BitWrapper> signalLayout) BytesSpanned(CanFdFullSignal canFdFullSignal)
         {
-            var message = CreateMessage(512);
+            var message = CreateMessage(Constants.MaximumFdMessageLength);
             var signal = ArrangeSignal.Create((int)canFdFullSignal.StartBit, (int)canFdFullSignal.Length, canFdFullSignal.ByteOrder, canFdFullSignal.Name, 0, 0, false);
             this.PositionSignalInMessage(ref message, ref signal, true);
 
             List<int> bytesSpanned = new List<int>();
-            for (int i = 0; i < message.Count; i = i + 8)
+            for (int i = 0; i < message.Count; i = i + Constants.BitsInByte)
             {
-                if (message.Skip(i).Take(8).Any(s => s.Names.Contains(canFdFullSignal.Name)))
+                if (message.Skip(i).Take(Constants.BitsInByte).Any(s => s.Names.Contains(canFdFullSignal.Name)))
                 {
-                    bytesSpanned.Add(i / 8);
+                    bytesSpanned.Add(i / Constants.BitsInByte);
                 }
             }
             // Mark the bytes we have spanned as unusable.
             this.MarkBytesAsNotUseable(ref message, bytesSpanned);
 
             // Calculate how many bytes this signal would usually require without spanning;
-            var requiredLength = (int)Math.Ceiling((decimal)signal.Length / 8);
-            List<BitWrapper> layout = signal.ByteOrder == ByteOrder.Intel ? message.Where(b => (((signal.Length != 1 && b.IsUnusable))) || b.IsUsed).ToList() : message.Where(b => (requiredLength < bytesSpanned.Count && b.IsUnusable) || b.IsUsed).ToList();
+            var requiredLength = (int)Math.Ceiling((decimal)signal.Length / Constants.BitsInByte);
+            List<BitWrapper> layout = signal.ByteOrder == ByteOrder.Intel ? message.Where(b => (signal.Length != 1 && b.IsUnusable) || b.IsUsed).ToList() : message.Where(b => (requiredLength < bytesSpanned.Count && b.IsUnusable) || b.IsUsed).ToList();
 
             return (bytesSpanned, layout);
         }
@@ -529,14 +526,14 @@ namespace CanGatewaySetup.Classes
         /// Marks all byte spanned bits as unusable for the message
         /// </summary>
         /// <param name="message">Message</param>
-        /// <param name="bytesRequired">Indexes of the spanned bytes</param>
-        private void MarkBytesAsNotUseable(ref List<BitWrapper> message, List<int> bytesRequired)
+        /// <param name="bytesSpanned">Indexes of the spanned bytes</param>
+        private void MarkBytesAsNotUseable(ref List<BitWrapper> message, List<int> bytesSpanned)
         {
             // Mark all unused bits as unusable so we don't overwrite.
-            foreach (var bytes in bytesRequired)
+            foreach (var byteIndex in bytesSpanned)
             {
-                var byteStartPosition = bytes * 8;
-                for (int i = byteStartPosition; i < byteStartPosition + 8; i++)
+                var byteStartPosition = byteIndex * Constants.BitsInByte;
+                for (int i = byteStartPosition; i < byteStartPosition + Constants.BitsInByte; i++)
                 {
                     if (!message[i].IsUsed)
                     {

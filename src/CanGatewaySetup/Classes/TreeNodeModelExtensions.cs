@@ -43,11 +43,11 @@ namespace CanGatewaySetup.Classes
             {
                 var signals = message.Children.OfType<SignalModel>().ToList();
 
-                var messageIdentifier = signals.Select(s => s.Signal.Identifier).Distinct().Select((id, count) => (id, signals.Count(s => s.Signal.Identifier == id))).OrderByDescending(s => s.Item2).FirstOrDefault();
+                var messageIdentifier = signals.Select(s => s.Signal.Identifier).Distinct().Select(id => (id, signals.Count(s => s.Signal.Identifier == id))).OrderByDescending(s => s.Item2).FirstOrDefault();
                 
                 message.Identifier = messageIdentifier.id;
 
-                var messageName = signals.Select(s => s.Signal.Group).Distinct().Select((group, count) => (group, signals.Count(s => string.Equals(s.Signal.Group, group, System.StringComparison.InvariantCultureIgnoreCase)))).OrderByDescending(s => s.Item2).FirstOrDefault();
+                var messageName = signals.Select(s => s.Signal.Group).Distinct().Select(group => (group, signals.Count(s => string.Equals(s.Signal.Group, group, System.StringComparison.InvariantCultureIgnoreCase)))).OrderByDescending(s => s.Item2).FirstOrDefault();
                 
                 message.Name = messageName.group;
                 
@@ -61,7 +61,7 @@ namespace CanGatewaySetup.Classes
 
         public static List<SignalModel> GetSignalModels(this FileModel fileModel) => fileModel.Children.OfType<MessageModel>().SelectMany(m => m.Children.OfType<SignalModel>()).ToList();
 
-        public static List<CanFdFullSignal> GetSignals(this System.Collections.ObjectModel.ObservableCollection<OutputMessageViewModel> messageModel) => messageModel.SelectMany(m => m.Signals.Select(s => s.SourceSignal)).ToList();
+        public static List<CanFdFullSignal> GetSignals(this System.Collections.ObjectModel.ObservableCollection<OutputMessageViewModel> outputMessages) => outputMessages.SelectMany(m => m.Signals.Select(s => s.SourceSignal)).ToList();
 
         public static SignalModel GetSignalModelMatching(this TreeNodeModel treeNodeModel, CanFdFullSignal canFullSignal) => treeNodeModel.Children.OfType<FileModel>().SelectMany(f => f.Children.OfType<MessageModel>().SelectMany(m => m.Children.OfType<SignalModel>().Where(s => s.Signal == canFullSignal))).FirstOrDefault();
 

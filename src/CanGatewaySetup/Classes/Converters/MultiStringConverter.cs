@@ -14,10 +14,10 @@ namespace CanGatewaySetup.Classes.Converters
         {
             if (!(value is BitWrapper bit)) return null;
 
-            var names = from name in new List<string>(new []
+            var names = new[]
             {
                 $"{Resources.BitNumber} {bit.MotorolaPosition}"
-            }).Concat(bit.Names) select name;
+            }.Concat(bit.Names);
 
             return string.Join(Environment.NewLine, names);
         }

@@ -11,15 +11,15 @@ namespace CanGatewaySetup.Classes.ValidationRules
     {
         public override ValidationResult Validate(object value, CultureInfo cultureInfo)
         {
-            var localDbcHandler = new CanFdDbcFileWriter((ICanFdFile)null);
+            var dbcFileWriter = new CanFdDbcFileWriter((ICanFdFile)null);
             string stringValue;
-            var badCIdentifierResult = new ValidationResult(false, string.Format(Resources.Validation_CIdentifier, localDbcHandler.MaximumCIdentifierLength));
+            var badCIdentifierResult = new ValidationResult(false, string.Format(Resources.Validation_CIdentifier, dbcFileWriter.MaximumCIdentifierLength));
             bool validCIdentifier;
 
             try
             {
                 stringValue = value as string;
-                validCIdentifier = localDbcHandler.IsValidCIdentifier(stringValue);
+                validCIdentifier = dbcFileWriter.IsValidCIdentifier(stringValue);
             }
             catch (Exception)
             {

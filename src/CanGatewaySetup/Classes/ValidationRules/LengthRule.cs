@@ -10,7 +10,7 @@ namespace CanGatewaySetup.Classes.ValidationRules
         {
             bool validLength;
             int intValue;
-            var badLengthResult = new ValidationResult(false, Resources.Validation_Length + 64.ToString());
+            var badLengthResult = new ValidationResult(false, Resources.Validation_Length + Constants.MaximumSignalLength.ToString());
 
             try
             {
@@ -21,7 +21,7 @@ namespace CanGatewaySetup.Classes.ValidationRules
                 return badLengthResult;
             }
 
-            if (validLength && intValue > 0 && intValue <= 64) return ValidationResult.ValidResult;
+            if (validLength && intValue > 0 && intValue <= Constants.MaximumSignalLength) return ValidationResult.ValidResult;
 
             return badLengthResult;
         }

@@ -11,9 +11,9 @@ namespace CanGatewaySetup.Classes.ValidationRules
         {
             bool validStartBit;
             int intValue;
-            uint maxCanMessageSize = (uint)(IocProvider.Instance.OutboundBusViewModel.CanFdMode == true ? MessageSize.CanFd : MessageSize.Can) - 1;
+            uint maxStartBit = (uint)(IocProvider.Instance.OutboundBusViewModel.CanFdMode == true ? MessageSize.CanFd : MessageSize.Can) - 1;
 
-            var badLengthResult = new ValidationResult(false, $"{Resources.Validation_StartBit}{maxCanMessageSize}");
+            var badStartBitResult = new ValidationResult(false, $"{Resources.Validation_StartBit}{maxStartBit}");
 
             try
             {
@@ -21,13 +21,13 @@ namespace CanGatewaySetup.Classes.ValidationRules
             }
             catch (System.Exception)
             {
-                return badLengthResult;
+                return badStartBitResult;
             }
 
-            if (validStartBit && intValue >= 0 && intValue <= maxCanMessageSize)
+            if (validStartBit && intValue >= 0 && intValue <= maxStartBit)
                 return ValidationResult.ValidResult;
 
-            return badLengthResult;
+            return badStartBitResult;
         }
     }
 }
