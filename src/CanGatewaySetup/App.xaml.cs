@@ -19,9 +19,9 @@ namespace CanGatewaySetup
             RLLogger.GetLogger().LogUnhandledExceptions();
         }
 
-        private void CurrentDomain_UnhandledException(object sender, UnhandledExceptionEventArgs ex)
+        private void CurrentDomain_UnhandledException(object sender, UnhandledExceptionEventArgs e)
         {
-            this.LogException(ex.ExceptionObject as Exception);
+            this.LogException(e.ExceptionObject as Exception);
         }
 
         private void LogException(Exception e)
@@ -43,10 +43,10 @@ namespace CanGatewaySetup
             {
                 if (arg.StartsWith("-workflow=", StringComparison.InvariantCultureIgnoreCase))
                 {
-                    var temp = arg.Substring("-workflow=".Length);
-                    if (Enum.TryParse<WorkflowConfiguration>(temp, true, out _))
+                    var workflowName = arg.Substring("-workflow=".Length);
+                    if (Enum.TryParse<WorkflowConfiguration>(workflowName, true, out _))
                     {
-                        workflow = temp;
+                        workflow = workflowName;
                     }
                 }
 

@@ -27,8 +27,8 @@ namespace CanGatewaySetup.Classes
             RegisterTypes();
 
             // ensure an instance is created
-            var forceCreate = ConfigurationSerialization;
-            var forceCreateSerial = SerialViewModel;
+            _ = ConfigurationSerialization;
+            _ = SerialViewModel;
         }
 
         private static void RegisterTypes()
@@ -99,7 +99,7 @@ namespace CanGatewaySetup.Classes
 
         public SignalConverterViewModel ConverterViewModel => SimpleIoc.Default.GetInstance<SignalConverterViewModel>();
 
-        internal StartBitService StartBitService => SimpleIoc.Default.GetService(typeof(StartBitService)) as StartBitService;
+        internal StartBitService StartBitService => SimpleIoc.Default.GetInstance<StartBitService>();
 
         internal void SetModels(MainWindowViewModel mainWindowViewModel, BusConfigCanFdViewModel inboundBusConfigCanFdViewModel, BusConfigCanFdViewModel outboundBusConfigCanFdViewModel)
         {

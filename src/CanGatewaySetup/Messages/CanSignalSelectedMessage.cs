@@ -23,12 +23,12 @@ namespace CanGatewaySetup.Messages
 
         public static CanSignalSelectedMessage Create(object sender, CanFdFullSignal signal)
         {
-            { return new CanSignalSelectedMessage(sender, signal); }
+            return new CanSignalSelectedMessage(sender, signal);
         }
 
         public static CanSignalSelectedMessage Create(object sender, CanFdFullSignal signal, WheelLocation wheel)
         {
-            { return new CanSignalSelectedMessage(sender, signal, wheel); }
+            return new CanSignalSelectedMessage(sender, signal, wheel);
         }
     }
 }

@@ -15,7 +15,7 @@ namespace CanGatewaySetup.Messages
         public CanSignalUnselectedMessage(object sender, CanFdFullSignal signal, bool explorerOnly)
             : this(sender, signal)
         {
-            Explorer = explorerOnly;
+            ExplorerOnly = explorerOnly;
         }
 
         public CanSignalUnselectedMessage(object sender, OutputMessageViewModel outputMessageViewModel, CanFdFullSignal signal)
@@ -24,7 +24,7 @@ namespace CanGatewaySetup.Messages
             Model = outputMessageViewModel;
         }
 
-        public bool Explorer { get; }
+        public bool ExplorerOnly { get; }
 
         public OutputMessageViewModel Model { get; }
 

@@ -6,16 +6,16 @@ namespace CanGatewaySetup.Messages
     
     internal sealed class OutputMessages : MessageBase
     {
-        public List<OutputMessageViewModel> Signals { get; }
+        public List<OutputMessageViewModel> Messages { get; }
 
         /// <summary>
         /// Initializes a new instance of the <see cref="OutputMessages"/> class.
         /// </summary>
         /// <param name="sender">Message sender</param>
-        private OutputMessages(object sender, List<OutputMessageViewModel> signals)
+        private OutputMessages(object sender, List<OutputMessageViewModel> messages)
             : base(sender)
         {
-            this.Signals = signals;
+            this.Messages = messages;
         }
         
         /// <summary>
@@ -25,9 +25,9 @@ namespace CanGatewaySetup.Messages
         /// <returns>
         /// A new instance of <see cref="OutputMessages"/>.
         /// </returns>
-        public static OutputMessages Create(object sender, List<OutputMessageViewModel> signals)
+        public static OutputMessages Create(object sender, List<OutputMessageViewModel> messages)
         {
-            return new OutputMessages(sender, signals);
+            return new OutputMessages(sender, messages);
         }
     }
 }

@@ -54,12 +54,12 @@ namespace CanGatewaySetup.ViewModels
         private RelayCommand<MouseButtonEventArgs> previewMouseButtonUpCommand;
         private RelayCommand<MouseEventArgs> previewMouseMoveCommand;
         private RelayCommand createNewMessageCommand;
-        private CanFdDbcFileWriter validationReader;
+        private CanFdDbcFileWriter validationWriter;
         private TreeNodeModel signalsCollection;
         private bool checkingForUpdates;
         private WorkflowConfiguration workflow;
-        private bool truncated;
-        private bool wheeled;
+        private bool signalTooLongWarningShown;
+        private bool wheelInUseWarningShown;
         private readonly string[] contentIds;
         private string explorerEmptyContentMessage;
         private int signalCount;
@@ -224,7 +224,7 @@ namespace CanGatewaySetup.ViewModels
 
         private bool isBeta = true;
 
-        private CanFdDbcFileWriter ValidationWriter => validationReader ?? (validationReader = new CanFdDbcFileWriter(null));
+        private CanFdDbcFileWriter ValidationWriter => validationWriter ?? (validationWriter = new CanFdDbcFileWriter(null));
 
         #endregion
 
@@ -390,8 +390,8 @@ namespace CanGatewaySetup.ViewModels
 
             if (!SignalsCollection.Children.Any())
             {
-                var mainWindowWiewModel = IocProvider.Instance.InboundBusViewModel;
-                mainWindowWiewModel.CanFdMode = dbcInbound.CanFdFile.IsCanFd;
+                var inboundBusViewModel = IocProvider.Instance.InboundBusViewModel;
+                inboundBusViewModel.CanFdMode = dbcInbound.CanFdFile.IsCanFd;
             }
 
             PopulateSignalsCollection(dbcInbound.Details, signals);
@@ -411,8 +411,8 @@ namespace CanGatewaySetup.ViewModels
 
         public void PopulateSignalsCollection(FileInfo fileInfo, List<CanFdFullSignal> signals)
         {
-            var filePath = Path.GetFileNameWithoutExtension(fileInfo.Name);
-            var fileModel = SignalsCollection.GetFileModelMatching(filePath);
+            var fileName = Path.GetFileNameWithoutExtension(fileInfo.Name);
+            var fileModel = SignalsCollection.GetFileModelMatching(fileName);
             if (fileModel != null)
             {
                 SignalsCollection.RemoveFile(fileModel);
@@ -422,13 +422,13 @@ namespace CanGatewaySetup.ViewModels
             //Multi file support
             fileModel = new FileModel
             {
-                Name = filePath,
+                Name = fileName,
                 Children = new ObservableCollection<TreeNodeModel>(signals.Select(s => s.Group).Distinct().Select(m => new MessageModel(m, signals.Where(s => s.Group == m))))
             };
 
             SignalsCollection.Children.Add(fileModel);
 
-            var expandFileModel = SignalsCollection.GetFileModelMatching(filePath);
+            var expandFileModel = SignalsCollection.GetFileModelMatching(fileName);
             if (expandFileModel == null)
             {
                 return;
@@ -543,17 +543,17 @@ namespace CanGatewaySetup.ViewModels
                 fileModel = new FileModel { Name = modelName, IsVehicle = true };
             }
 
-            var fullSignals = signals.Select((s, i) => (s: s.ToFdFullSignal(), i: (uint)i + 1)).ToList();
+            var fullSignals = signals.Select((s, i) => (signal: s.ToFdFullSignal(), number: (uint)i + 1)).ToList();
             fullSignals.ForEach(s =>
             {
-                s.s.Name = s.s.DataSignal.Name;
-                s.s.Group = $"Wheel Speed {s.i}";
-                s.s.Length = 32;
-                s.s.Identifier = s.i;
-                s.s.IsEncrypted = true;
+                s.signal.Name = s.signal.DataSignal.Name;
+                s.signal.Group = $"{Constants.WheelSpeed} {s.number}";
+                s.signal.Length = Constants.WheelSpeedOutboundSignalLength;
+                s.signal.Identifier = s.number;
+                s.signal.IsEncrypted = true;
             });
 
-            fileModel.Children = new ObservableCollection<TreeNodeModel>(fullSignals.Select(s => s.s.Group).Distinct().Select(m => new MessageModel(m, fullSignals.Where(s => s.s.Group == m).Select(s => s.s))));
+            fileModel.Children = new ObservableCollection<TreeNodeModel>(fullSignals.Select(s => s.signal.Group).Distinct().Select(m => new MessageModel(m, fullSignals.Where(s => s.signal.Group == m).Select(s => s.signal))));
             if (!SignalsCollection.Children.Contains(fileModel))
             {
                 SignalsCollection.Children.Add(fileModel);
@@ -564,10 +564,10 @@ namespace CanGatewaySetup.ViewModels
 
             foreach (var fullSignal in fullSignals)
             {
-                var messageModel = fileModel.GetMessageModelMatching(fullSignal.i);
+                var messageModel = fileModel.GetMessageModelMatching(fullSignal.number);
                 //Expand just in case user has previously collapsed it
                 messageModel.IsExpanded = true;
-                var sigModel = messageModel.Children.OfType<SignalModel>().FirstOrDefault(s => s.Signal.Identifier == fullSignal.i);
+                var sigModel = messageModel.Children.OfType<SignalModel>().FirstOrDefault(s => s.Signal.Identifier == fullSignal.number);
                 if (sigModel == null)
                 {
                     continue;
@@ -577,7 +577,7 @@ namespace CanGatewaySetup.ViewModels
                 sigModel.IsChecked = wheel != WheelLocation.Unknown;
                 if (wheel == WheelLocation.Unknown)
                 {
-                    Messenger.Default.Send(CanSignalUnselectedMessage.Create(this, fullSignal.s));
+                    Messenger.Default.Send(CanSignalUnselectedMessage.Create(this, fullSignal.signal));
                 }
 
                 var message = CanSignalSelectedMessage.Create(this, sigModel.Signal, wheel);
@@ -587,14 +587,14 @@ namespace CanGatewaySetup.ViewModels
 
             RaisePropertyChanged(() => SignalsCollection);
 
-            var mainWindowWiewModel = IocProvider.Instance.InboundBusViewModel;
-            mainWindowWiewModel.Termination = model.Termination;
-            mainWindowWiewModel.SelectedBusRate =
+            var inboundBusViewModel = IocProvider.Instance.InboundBusViewModel;
+            inboundBusViewModel.Termination = model.Termination;
+            inboundBusViewModel.SelectedBusRate =
                 model.BaudRate == Melmevo.CanPackage.BaudRate._125 ? Resources.Rate125 :
                 model.BaudRate == Melmevo.CanPackage.BaudRate._250 ? Resources.Rate250 :
                 model.BaudRate == Melmevo.CanPackage.BaudRate._500 ? Resources.Rate500 :
                 model.BaudRate == Melmevo.CanPackage.BaudRate._1000 ? Resources.Rate1000 :
-                mainWindowWiewModel.SelectedBusRate;
+                inboundBusViewModel.SelectedBusRate;
 
             Messenger.Default.Send(UpdateSelectionCountsMessage.Create());
         }
@@ -675,15 +675,15 @@ namespace CanGatewaySetup.ViewModels
                 var signalsMatchingIdentifier = BackingCollection.Where(s => s.TargetMessageId == messageId).ToList();
 
                 //order by custom sort order first
-                var loadOrdered = signalsMatchingIdentifier.Where(s => s.SortOrder != int.MaxValue).OrderBy(s => s.SortOrder).ToList();
+                var customSorted = signalsMatchingIdentifier.Where(s => s.SortOrder != Constants.NotSorted).OrderBy(s => s.SortOrder).ToList();
 
-                var unloadOrdered = signalsMatchingIdentifier.Except(loadOrdered).OrderByDescending(s => s.OutputConvertedSignal?.Length ?? s.SourceSignal.Length).ToList();
-                loadOrdered.AddRange(unloadOrdered);
-                signalsMatchingIdentifier = loadOrdered;
+                var unsorted = signalsMatchingIdentifier.Except(customSorted).OrderByDescending(s => s.OutputConvertedSignal?.Length ?? s.SourceSignal.Length).ToList();
+                customSorted.AddRange(unsorted);
+                signalsMatchingIdentifier = customSorted;
 
                 var arranger = new SignalArranger(messageSize);
 
-                var (outputSignals, errors, conversions) = arranger.ArrangeSignals(signalsMatchingIdentifier, messageId);
+                var (arrangedMessages, errors, overflowingSignals) = arranger.ArrangeSignals(signalsMatchingIdentifier, messageId);
 
                 // Set errors on the failed signals first
                 foreach (var signal in signalsMatchingIdentifier)
@@ -692,22 +692,22 @@ namespace CanGatewaySetup.ViewModels
                 }
 
                 // And after setting a signal in error, highlight any signal that has outstanding conversions in an error message
-                if (conversions.Any())
+                if (overflowingSignals.Any())
                 {
-                    foreach (var signal in conversions.Select(item => signalsMatchingIdentifier.FirstOrDefault(s => string.Equals(item.Name, s.OutputConvertedSignal?.Name ?? s.SourceSignal.Name))).Where(s => s != null))
+                    foreach (var signal in overflowingSignals.Select(item => signalsMatchingIdentifier.FirstOrDefault(s => string.Equals(item.Name, s.OutputConvertedSignal?.Name ?? s.SourceSignal.Name))).Where(s => s != null))
                     {
                         signal.HasError = true;
                     }
                 }
 
                 var messages = GetOutputMessagesFor(messageId);
-                while (messages.Count > outputSignals.Count)
+                while (messages.Count > arrangedMessages.Count)
                 {
                     OutputMessages.Remove(messages.Last());
                     messages = GetOutputMessagesFor(messageId);
                 }
 
-                while (messages.Count < outputSignals.Count)
+                while (messages.Count < arrangedMessages.Count)
                 {
                     var id = GetNextMessageId();
                     var extended = id > 2047 && id <= 0x1FFFFFFF;
@@ -717,14 +717,14 @@ namespace CanGatewaySetup.ViewModels
 
                 messages.ForEach(m => m.Signals.Clear());
 
-                for (var i = 0; i < outputSignals.Count; i++)
+                for (var i = 0; i < arrangedMessages.Count; i++)
                 {
                     var message = messages[i];
-                    var bitPositions = outputSignals[i].Item2;
+                    var bitPositions = arrangedMessages[i].bits;
                     message.SignalPositions = bitPositions;
                     message.ConsumedBits = (uint)bitPositions.Count(s => s.IsUnusable || s.IsUsed);
 
-                    var sigIds = bitPositions.SelectMany(e => e.Ids).Distinct().Select((sigId, index) => (sigId: sigId, Order: signalsMatchingIdentifier.FirstOrDefault(s => s.Id == sigId)?.SortOrder ?? int.MaxValue)).OrderBy(x => x.Item2).ToList();
+                    var sigIds = bitPositions.SelectMany(e => e.Ids).Distinct().Select(sigId => (sigId, Order: signalsMatchingIdentifier.FirstOrDefault(s => s.Id == sigId)?.SortOrder ?? Constants.NotSorted)).OrderBy(x => x.Order).ToList();
                     foreach (
                         var item in sigIds)
                     {
@@ -737,23 +737,23 @@ namespace CanGatewaySetup.ViewModels
                 }
             }
 
-            var emptyMessages = OutputMessages.Where(m => m.Signals.Any());
-            foreach (var message in emptyMessages)
+            var messagesWithSignals = OutputMessages.Where(m => m.Signals.Any());
+            foreach (var message in messagesWithSignals)
             {
                 message.IsRemovable = true;
             }
 
-            var renameMessages = OutputMessages.Where(m => !m.Signals.Any() && m.IsRemovable).ToList();
-            foreach (var message in renameMessages)
+            var emptyRemovableMessages = OutputMessages.Where(m => !m.Signals.Any() && m.IsRemovable).ToList();
+            foreach (var message in emptyRemovableMessages)
             {
                 OutputMessages.Remove(message);
             }
 
-            var duplicates = OutputMessages.Select((m, c) => (m.Name, Count: OutputMessages.Count(o => string.Equals(o.Name, m.Name)))).Distinct().Where(x => x.Count > 1);
+            var duplicates = OutputMessages.Select(m => (m.Name, Count: OutputMessages.Count(o => string.Equals(o.Name, m.Name)))).Distinct().Where(x => x.Count > 1);
             foreach (var duplicate in duplicates)
             {
                 foreach (var item in
-                    OutputMessages.Where(m => string.Equals(m.Name, duplicate.Item1)).OrderBy(m => m.Identifier)
+                    OutputMessages.Where(m => string.Equals(m.Name, duplicate.Name)).OrderBy(m => m.Identifier)
                         .Skip(1).ToList())
                 {
                     item.Name = GetNextMessageName();
@@ -821,7 +821,7 @@ namespace CanGatewaySetup.ViewModels
                         }
                         else
                         {
-                            length = (uint)arranger.PlaceSignal(signal.SourceSignal).Item2.SignalLayout.Count;
+                            length = (uint)arranger.PlaceSignal(signal.SourceSignal).arrangeSignal.SignalLayout.Count;
                         }
                     }
 
@@ -851,7 +851,7 @@ namespace CanGatewaySetup.ViewModels
 
         private void UpdateSignalCounts()
         {
-            if (string.Equals(BackingCollection?.Count ?? 0, 0))
+            if ((BackingCollection?.Count ?? 0) == 0)
             {
                 SignalsUsedCount = ConversionsUsedCount = string.Empty;
             }
@@ -860,8 +860,8 @@ namespace CanGatewaySetup.ViewModels
             SignalCount = BackingCollection.Count(s => !s.IsModified);
             ConversionCount = BackingCollection.Count(s => s.IsModified);
 
-            SignalsUsedCount = SignalCount == 0 ? string.Empty : $"{Resources.SignalsLabel}: {SignalCount}/32";
-            ConversionsUsedCount = ConversionCount == 0 ? string.Empty : $"{Resources.ConversionsLabel}: {ConversionCount}/8";
+            SignalsUsedCount = SignalCount == 0 ? string.Empty : $"{Resources.SignalsLabel}: {SignalCount}/{Constants.MaximumStandardSignals}";
+            ConversionsUsedCount = ConversionCount == 0 ? string.Empty : $"{Resources.ConversionsLabel}: {ConversionCount}/{Constants.MaximumSignalConversions}";
             SignalErrors = BackingCollection.Count(x => x.HasError) == 0 ? string.Empty : $"{Resources.ErrorsLabel}";
         }
 
@@ -877,7 +877,7 @@ namespace CanGatewaySetup.ViewModels
             {
                 outputFolder = Path.Combine(outputFolder, folderName);
                 Directory.CreateDirectory(outputFolder);
-                File.WriteAllText(Path.Combine(outputFolder, "GWCONFIG.INI"), iniContent);
+                File.WriteAllText(Path.Combine(outputFolder, Constants.IniFilename), iniContent);
             }
 
             WriteToGateway(iniContent, out var gatewayDetected);
@@ -897,7 +897,7 @@ namespace CanGatewaySetup.ViewModels
                 outputFolder = Path.Combine(Settings.Default.LastSaveFolderPath, folderName);
             }
 
-            var dbcFilename = Path.Combine(outputFolder, "GW-CONFIG.DBC");
+            var dbcFilename = Path.Combine(outputFolder, Constants.DbcFilename);
             dbcFilename = GetOutputFilename(dbcFilename, $"{Resources.DbcFiles} (*.dbc)|*.dbc|{Resources.AllFiles} (*.*)|*.*", "*.dbc", Resources.SaveDbcTitle);
             if (string.IsNullOrEmpty(dbcFilename))
             {
@@ -931,7 +931,7 @@ namespace CanGatewaySetup.ViewModels
 
             var tempPath = Path.Combine(Path.GetTempPath(), Path.GetTempFileName());
             File.WriteAllText(tempPath, iniContent);
-            File.Move(tempPath, Path.Combine(gatewayDriveLetter ?? string.Empty, "GWCONFIG.INI"), true);
+            File.Move(tempPath, Path.Combine(gatewayDriveLetter ?? string.Empty, Constants.IniFilename), true);
         }
 
         private bool GatewayHasSupportedFirmware(string gatewayDriveLetter)
@@ -939,14 +939,14 @@ namespace CanGatewaySetup.ViewModels
             var success = false;
 
             // Check the drive isn't empty
-            var wheelsFolder = Path.Combine(gatewayDriveLetter);
-            if (!Directory.GetFiles(wheelsFolder).Any())
+            var gatewayRoot = Path.Combine(gatewayDriveLetter);
+            if (!Directory.GetFiles(gatewayRoot).Any())
             {
                 return false;
             }
 
             // Check the gateway firmware version
-            var readmePath = Path.Combine(gatewayDriveLetter ?? string.Empty, "README.HTML");
+            var readmePath = Path.Combine(gatewayDriveLetter ?? string.Empty, Constants.ReadMeFilename);
             if (!File.Exists(readmePath))
             {
                 return false;
@@ -1066,10 +1066,10 @@ namespace CanGatewaySetup.ViewModels
                 var oldFile = SignalsCollection.GetFileModelMatching(oldSignal.SourceSignal);
                 if (!string.Equals(SignalsCollection.GetFileModelMatching(signal).Name, oldFile?.Name ?? string.Empty))
                 {
-                    if (!wheeled)
+                    if (!wheelInUseWarningShown)
                     {
                         MessageBox.Show(Resources.WheelInUseMessage, Resources.WheelInUseTitle, MessageBoxButton.OK, MessageBoxImage.Exclamation);
-                        wheeled = true;
+                        wheelInUseWarningShown = true;
                     }
 
                     return false;
@@ -1110,7 +1110,7 @@ namespace CanGatewaySetup.ViewModels
 
         private void HandleVehicleDbCanUnselected(CanSignalUnselectedMessage message)
         {
-            if (message.Explorer)
+            if (message.ExplorerOnly)
             {
                 return;
             }
@@ -1202,7 +1202,7 @@ namespace CanGatewaySetup.ViewModels
 
                 var outputSignals = OutputMessages.SelectMany(m => m.Signals).ToList();
                 var conversions = outputSignals.Count(s => s.IsModified);
-                if (outputSignals.Count - conversions >= 32)
+                if (outputSignals.Count - conversions >= Constants.MaximumStandardSignals)
                 {
                     message.SelectionState = false;
                     Messenger.Default.Send(CanSignalUnselectedMessage.Create(this, message.Signal));
@@ -1216,28 +1216,28 @@ namespace CanGatewaySetup.ViewModels
                         return;
                     }
 
-                    if ((signal.OutputConvertedSignal?.Length ?? signal.SourceSignal.Length) > 64)
+                    if ((signal.OutputConvertedSignal?.Length ?? signal.SourceSignal.Length) > Constants.MaximumSignalLength)
                     {
                         if (signal.OutputConvertedSignal != null)
                         {
-                            signal.OutputConvertedSignal.Length = 64;
+                            signal.OutputConvertedSignal.Length = Constants.MaximumSignalLength;
                         }
                         else
                         {
-                            signal.SourceSignal.Length = 64;
+                            signal.SourceSignal.Length = Constants.MaximumSignalLength;
                         }
 
-                        if (!truncated)
+                        if (!signalTooLongWarningShown)
                         {
                             MessageBox.Show(Resources.SignalTooLongMessage, Resources.SignalTooLongTitle, MessageBoxButton.OK, MessageBoxImage.Exclamation);
-                            truncated = true;
+                            signalTooLongWarningShown = true;
                         }
                     }
 
-                    var isDirty = QuerySignalConverterIsDirtyMessage.Create(this);
-                    Messenger.Default.Send(isDirty);
+                    var isDirtyQuery = QuerySignalConverterIsDirtyMessage.Create(this);
+                    Messenger.Default.Send(isDirtyQuery);
 
-                    if (!isDirty.IsDirty)
+                    if (!isDirtyQuery.IsDirty)
                     {
                         Messenger.Default.Send(SignalSelectedMessage.Create(this, signal.Id));
                     }
@@ -1262,26 +1262,26 @@ namespace CanGatewaySetup.ViewModels
                 // Non Wheels behaviour - concerns the orange column only
                 if (message.Model == null)
                 {
-                    foreach (var messageModel in OutputMessages)
+                    foreach (var outputMessage in OutputMessages)
                     {
-                        messageModel.Signals.RemoveAll(m => string.Equals(m.SourceSignal.Name, message.Signal.Name));
+                        outputMessage.Signals.RemoveAll(m => string.Equals(m.SourceSignal.Name, message.Signal.Name));
                     }
                 }
                 else
                 {
-                    var messageModel = OutputMessages.FirstOrDefault(m => m == message.Model);
+                    var outputMessage = OutputMessages.FirstOrDefault(m => m == message.Model);
 
                     // Remove the selected item from the Destination Bits
-                    var sigModel = messageModel?.Signals.FirstOrDefault(s => s.Description.Split(' ')[0] == message.Signal.Name);
+                    var outputSignal = outputMessage?.Signals.FirstOrDefault(s => s.Description.Split(' ')[0] == message.Signal.Name);
 
-                    if (sigModel != null)
+                    if (outputSignal != null)
                     {
                         //Unload from card
-                        messageModel.Signals.Remove(sigModel);
+                        outputMessage.Signals.Remove(outputSignal);
                     }
 
                     // The signal may not actually be on a card, so let's clean up
-                    BackingCollection.Remove(sigModel);
+                    BackingCollection.Remove(outputSignal);
                     return;
                 }
             }
@@ -1290,7 +1290,7 @@ namespace CanGatewaySetup.ViewModels
             Messenger.Default.Send(GetScrollViewerPositionMessage.Create());
 
             BackingCollection.RemoveAll(m => Workflow == WorkflowConfiguration.WheelSpeeds ?
-                string.Equals(m.Wheel, message.Signal.Name.WheelSpeed()) :
+                m.Wheel == message.Signal.Name.WheelSpeed() :
                 m.SourceSignal == message.Signal);
 
 
@@ -1330,7 +1330,7 @@ namespace CanGatewaySetup.ViewModels
 
         private void Handle(OutputMessages message)
         {
-            WriteOutputExecute(message.Signals);
+            WriteOutputExecute(message.Messages);
         }
 
         private void Handle(UnloadFileMessage message)
@@ -1424,14 +1424,14 @@ namespace CanGatewaySetup.ViewModels
             messageSignals.Add(signal);
 
             var arranger = new SignalArranger(IocProvider.Instance.OutboundBusViewModel.CanFdMode == true ? MessageSize.CanFd : MessageSize.Can);
-            var editedSignal = arranger.ArrangeSignals(messageSignals, signal.TargetMessageId).Item1.Find(m => m.Item1 == signal.TargetMessageId);
+            var arrangedMessage = arranger.ArrangeSignals(messageSignals, signal.TargetMessageId).message.Find(m => m.messageId == signal.TargetMessageId);
 
-            foreach (var t in editedSignal.Item2)
+            foreach (var bit in arrangedMessage.bits)
             {
-                t.IsSelected = t.Names.Contains(signal.OutputConvertedSignal.Name);
+                bit.IsSelected = bit.Names.Contains(signal.OutputConvertedSignal.Name);
             }
 
-            var bitWrappers = editedSignal.Item2.ToList();
+            var bitWrappers = arrangedMessage.bits.ToList();
 
             IocProvider.Instance.ConverterViewModel.SetBitPositions(bitWrappers);
         }
